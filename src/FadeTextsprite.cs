@@ -1,0 +1,45 @@
+using UnityEngine;
+
+public class FadeTextsprite : MonoBehaviour {
+	
+	TextSprite ts;
+	public float time = 5f;
+	public float fadeSpeed = 1f;
+	
+	Color c = Color.white;
+	
+	static float START_TIME = 0;
+	
+	void Start()
+	{
+		// START_TIME is static, so every instance shares the delay of whichever started last.
+		START_TIME = time;
+		ts = GetComponent<TextSprite>();
+	}
+	
+	void Update()
+	{
+		time -= Time.deltaTime;
+		if( time <= 0 )
+		{
+			c.a -= Time.deltaTime * fadeSpeed; 
+			ts.SetColor( c );
+
+			if( c.a <= 0 )
+			{
+				enabled = false;
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Reset restores full opacity and restarts the delay, re-enabling Update after a completed
+	/// fade.
+	/// </summary>
+	public void Reset()
+	{
+		time = START_TIME;
+		c = Color.white;
+		enabled = true;
+	}
+}

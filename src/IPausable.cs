@@ -1,0 +1,9 @@
+/// <summary>
+/// Implementers provide pause and resume callbacks plus a Register method.
+/// </summary>
+public interface IPausable
+{
+    void OnPause();
+    void OnResume();
+    void Register();
+}

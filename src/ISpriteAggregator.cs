@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// Aggregate receives GUID and path conversions and a loader as delegates instead of calling them
+/// directly.
+/// </summary>
+public interface ISpriteAggregator
+{
+    void Aggregate(PathFromGUIDDelegate guid2Path, LoadAssetDelegate load, GUIDFromPathDelegate path2Guid);
+
+    Texture2D[] SourceTextures { get; }
+
+    CSpriteFrame[] SpriteFrames { get; }
+
+    Material GetPackedMaterial(out string errString);
+
+    CSpriteFrame DefaultFrame { get; }
+
+    void SetUVs(Rect uvs);
+
+    GameObject gameObject { get; }
+
+    bool DoNotTrimImages { get; }
+}
