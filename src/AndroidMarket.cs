@@ -5,4 +5,5 @@ public enum AndroidMarket
 {
     GOOGLE_PLAY = 0,
     AMAZON = 1,
+    APPLE = 2,
 }

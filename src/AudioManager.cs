@@ -15,7 +15,8 @@ public class AudioManager : MonoBehaviour {
 		1.0f,0.50f,1.00f,0.35f,1.0f,			//PAINT_PICKUP,BUTTON_CLICK,GROND_PLOF,STAR_PICKUP,DOORN_HIT
 		1.0f,1.0f,1.0f,1.0f,1.0f,				//VOICE_ALERT,VOICE_ARROGANT,VOICE_CURIOUS,VOICE_FALL,VOICE_HOPJE
 		1.0f,1.0f,1.0f,0.25f,1.0f,				//VOICE_SQUEEKY,ZIP,ZIP_2,COLOR_PICKUP,VOICE_WOW_PITCH
-		1.0f,1.0f,1.0f,1.0f,1.0f				//MUNCH_BUIKSCHUIF_2,WHOOSH_NORMAL,WHOOSH_PITCH,WHOOSH_PITCH_LONG,WHOOSH_PITCH_LOW
+		1.0f,1.0f,1.0f,1.0f,1.0f,				//MUNCH_BUIKSCHUIF_2,WHOOSH_NORMAL,WHOOSH_PITCH,WHOOSH_PITCH_LONG,WHOOSH_PITCH_LOW
+		1.0f,1.0f							//WORM_SLIJM_1,WORM_SLIJM_2
 	};
 	
 	
@@ -24,14 +25,16 @@ public class AudioManager : MonoBehaviour {
 		PAINT_PICKUP,BUTTON_CLICK,GROND_PLOF,STAR_PICKUP,DOORN_HIT,
 		VOICE_ALERT,VOICE_ARROGANT,VOICE_CURIOUS,VOICE_FALL,VOICE_HOPJE,
 		VOICE_SQUEEKY,ZIP,ZIP_2,COLOR_PICKUP,VOICE_WOW_PITCH,
-		MUNCH_BUIKSCHUIF_2,WHOOSH_NORMAL,WHOOSH_PITCH,WHOOSH_PITCH_LONG,WHOOSH_PITCH_LOW
+		MUNCH_BUIKSCHUIF_2,WHOOSH_NORMAL,WHOOSH_PITCH,WHOOSH_PITCH_LONG,WHOOSH_PITCH_LOW,
+		WORM_SLIJM_1,WORM_SLIJM_2
 	}
 	static string[]	soundList ={
 		"sfx/Flower_Dud","sfx/opgelikt","sfx/wormvreet","sfx/Chameleon_Zip_shoot","sfx/Tong_schiet2",
 		"sfx/normal flower_3","sfx/Knop_indruk","sfx/Grondplof","sfx/star_2","sfx/Doorn-Hit",
 		"sfx/Voice_alert_long","sfx/Voice_arrogant","sfx/Voice_curious","sfx/Voice_fall","sfx/Voice_hopje",
 		"sfx/Voice_squeeky","sfx/zip","sfx/zip_2","sfx/color_pickup","sfx/Voice_wow_pitch",
-		"sfx/Munch_buikschuif_2","sfx/woesh_normal","sfx/woesh_ptich_long","sfx/woesh_ptich_longg","sfx/woesh_ptich_low"	
+		"sfx/Munch_buikschuif_2","sfx/woesh_normal","sfx/woesh_ptich_long","sfx/woesh_ptich_longg","sfx/woesh_ptich_low",
+		"sfx/Worm_slijm_1","sfx/Worm_slijm_2"
 	};
 	
 	private static float totalTime = 0f;

@@ -12,7 +12,8 @@ public class ChamInput : MonoBehaviour
 		WALK,
 		NO_ACTION,
 		CANT_SHOOT,
-		LAUNCH
+		LAUNCH,
+		ATTACH_TO_TENTACLE_OBJECT
 	}
 	
 	private static ChamInput _singleton = null;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Main menu with one page of buttons. On first boot it shows the title until a tap, fades it out,
@@ -271,7 +272,7 @@ public class MainMenu : Menu
                     Title.SetActiveRecursively(false);
                     TitleSmall.SetActiveRecursively(true);
 
-                    if (RateOurGame.market == RateOurGame.Market.Apple)
+                    if (RateOurGame.market == AndroidMarket.APPLE)
                     {
                         giftizButton.active = true;
                     }
@@ -296,7 +297,7 @@ public class MainMenu : Menu
             if (menuActive)
             {
                 TitleSmall.SetActiveRecursively(true);
-                if (RateOurGame.market == RateOurGame.Market.Apple)
+                if (RateOurGame.market == AndroidMarket.APPLE)
                 {
                     giftizButton.active = true;
                 }
@@ -324,7 +325,7 @@ public class MainMenu : Menu
         if (menuActive)
         {
             TitleSmall.SetActiveRecursively(true);
-            if (RateOurGame.market == RateOurGame.Market.Apple)
+            if (RateOurGame.market == AndroidMarket.APPLE)
             {
                 giftizButton.active = true;
             }

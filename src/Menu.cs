@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Base class for horizontally paged HUD menus. It handles slide-in and slide-out, swiping between

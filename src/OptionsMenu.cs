@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Single-page options menu with music, sound effects and back buttons.

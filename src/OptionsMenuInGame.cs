@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// In-game pause menu. The game is paused while it is on screen, and the music fades out while it

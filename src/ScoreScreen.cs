@@ -1,6 +1,7 @@
 using System;
 
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// End-of-level screen. After sliding in it reveals the stars, then counts the score up through

@@ -16,7 +16,7 @@ public class Swing : MonoBehaviour, IPausable
 	private const float EXTRA_ROLL_AT = 580f;
 	private const int NUM_TRAIL_DOTS = 9;
 	
-	public enum State {SWING, FALL, FALL_LEFT, FALL_RIGHT, ZIPTO, STATIONARY, CATCH_BUG, WALK, DEAD, AWAIT_LAUNCH, FUNNEL, FUNNEL_TOP, WALK_WALL}
+	public enum State {SWING, FALL, FALL_LEFT, FALL_RIGHT, ZIPTO, STATIONARY, CATCH_BUG, WALK, DEAD, AWAIT_LAUNCH, FUNNEL, FUNNEL_TOP, WALK_WALL, JUMP}
     public delegate void FunnelEvent();
     private enum GroundNormal {UP, DOWN, LEFT, RIGHT}
     
