@@ -124,7 +124,8 @@ public class CameraFollow : MonoBehaviour {
 		arrows = new Object () as GameObject;
 		arrows = null;
 		rightArrow.renderer.enabled = leftArrow.renderer.enabled = bottomArrow.renderer.enabled = topArrow.renderer.enabled = false;
-		
+		// The start-up overview begins once the level has finished loading.
+		LevelLoader.loadFinished += StartZoomToMax;
 		
 		Sprite[] sprites1 = GetComponentsInChildren<Sprite>();
 		foreach (Sprite sp in sprites1) {
@@ -292,6 +293,10 @@ public class CameraFollow : MonoBehaviour {
 	
 	void Reset(){
 		LevelLoader.Reset();
+	}
+	
+	void OnDestroy(){
+		LevelLoader.loadFinished -= StartZoomToMax;
 	}
 	
 	Vector3 startPosition = Vector3.zero;

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// The bug, the goal of a level. Its collider is tagged "Bug" so the lizard's tongue and sight rays
+/// recognise it; eating it ends the level.
+/// </summary>
+public class BugSpawn : Eatable
+{
+	/// <summary>
+	/// Units a second the bug moves towards the mouth while caught.
+	/// </summary>
+	public const float PULL_SPEED = 750f;
+	
+	public const string TAG = "Bug";
+	
+	/// <summary>
+	/// The collider must sit on this object: a tongue hit fetches the Eatable from the collider's own
+	/// object.
+	/// </summary>
+	void Awake()
+	{
+		gameObject.tag = TAG;
+	}
+	
+	/// <summary>
+	/// Moves the bug straight towards origin by PULL_SPEED per second, without passing it.
+	/// </summary>
+	public override void Pull(Vector3 origin)
+	{
+		Vector3 toOrigin = origin - transform.position;
+		float step = PULL_SPEED * Time.deltaTime;
+		if (toOrigin.magnitude <= step)
+			transform.position = origin;
+		else
+			transform.position = transform.position + toOrigin.normalized * step;
+	}
+}

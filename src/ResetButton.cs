@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// In-game button (top right) that restarts the level. Ignored while a menu is up.
+/// </summary>
+public class ResetButton : ScreenButton
+{
+    public ResetButton()
+    {
+        screenAnchor = new Vector2(0.92f, 0.92f);
+    }
+
+    protected override void Awake()
+    {
+        text = "Restart";
+        base.Awake();
+    }
+
+    public override void MouseReleased()
+    {
+        if (HudManager.MenuActive || OptionsMenuInGame.Paused)
+            return;
+
+        base.MouseReleased();
+
+        LevelLoader.Reset();
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for the game-center binding plugin (player sign-in and achievements). The sign-in
+// service is not rebuilt: it is never available and no player is signed in. Achievement reports
+// are kept in `reported` so that the game's reporting can be observed.
+using System.Collections.Generic;
+
+/// <summary>
+/// Player sign-in and achievement reporting. Not available, not signed in.
+/// </summary>
+public static class GameCenterBinding
+{
+	/// <summary>One call of reportAchievement.</summary>
+	public class Achievement
+	{
+		public string id;
+		public float percent;
+		public bool showBanner;
+
+		public Achievement(string id, float percent, bool showBanner)
+		{
+			this.id = id;
+			this.percent = percent;
+			this.showBanner = showBanner;
+		}
+
+		public override string ToString()
+		{
+			return id + " " + percent + (showBanner ? " banner" : "");
+		}
+	}
+
+	/// <summary>Every achievement reported, oldest first.</summary>
+	public static List<Achievement> reported = new List<Achievement>();
+
+	/// <summary>Number of sign-in requests made.</summary>
+	public static int authenticateRequests;
+
+	/// <summary>Set once the game asks for completion banners.</summary>
+	public static bool completionBanners;
+
+	/// <summary>Name of the signed-in player: empty, as nobody is signed in.</summary>
+	public static string playerAlias()
+	{
+		return "";
+	}
+
+	public static bool isGameCenterAvailable()
+	{
+		return false;
+	}
+
+	public static bool isPlayerAuthenticated()
+	{
+		return false;
+	}
+
+	/// <summary>Asks for sign-in; counted, and nobody gets signed in.</summary>
+	public static void authenticateLocalPlayer()
+	{
+		authenticateRequests++;
+	}
+
+	public static void showCompletionBannerForAchievements()
+	{
+		completionBanners = true;
+	}
+
+	/// <summary>Records the report in `reported`.</summary>
+	public static void reportAchievement(string id, float percent, bool showBanner)
+	{
+		reported.Add(new Achievement(id, percent, showBanner));
+	}
+}
