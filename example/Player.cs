@@ -199,7 +199,8 @@ public class Player
 
     /// <summary>
     /// Where things are on screen, in pixels: buttons, the lizard, flowers, paint, stars, the bug
-    /// and the tops of the ground blocks; then the debug overlay's labels.
+    /// and the tops of the ground blocks; the score screen's stars and new-highscore mark; then the
+    /// debug overlay's labels.
     /// </summary>
     public string Where()
     {
@@ -216,6 +217,14 @@ public class Player
             Add(seen, "star", s.transform.position);
         foreach (BugSpawn b in Object.FindObjectsOfType(typeof(BugSpawn)))
             Add(seen, "bug", b.transform.position);
+        foreach (ScoreScreen s in Object.FindObjectsOfType(typeof(ScoreScreen)))
+        {
+            foreach (GameObject star in new[] { s.star1, s.star2, s.star3 })
+                if (star.active)
+                    Add(seen, "score star", star.transform.position);
+            if (s.newHighscore.active && s.newHighscore.renderer.enabled)
+                Add(seen, "new highscore", s.newHighscore.transform.position);
+        }
         foreach (GroundRect g in Object.FindObjectsOfType(typeof(GroundRect)))
             Add(seen, "ground " + g.color + " top", g.transform.position + Vector3.up * g.transform.localScale.y * 50);
         if (Engine.Labels.Count > 0)

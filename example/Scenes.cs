@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -31,19 +32,27 @@ public static class Scenes
         MainMenu.firstBoot = true;
         MainMenu.introShowing = true;
         MainMenu.ShowRatingAfterGame = false;
+        typeof(MainMenu).GetField("authenticatedPlayed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        RateOurGame.ShowingRateScreen = false;
         HudManager.firstMenu = typeof(MainMenu);
         LevelMenu.startingOffset = 0;
         AudioManager.sfxActive = -1;
+        typeof(AudioManager).GetField("totalTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
         Register();
         Engine.LoadScene(scene);
     }
 
-    /// <summary>Boots straight into a level (theme and level counted from 0).</summary>
+    /// <summary>
+    /// Boots straight into a level (theme and level counted from 0), as if the player had come
+    /// past the title: a return to the main menu skips it.
+    /// </summary>
     public static void BootLevel(int theme, int level, string prefsFile = null)
     {
         pendingTheme = theme;
         pendingLevel = level;
         Boot("game", prefsFile);
+        MainMenu.firstBoot = false;
+        MainMenu.introShowing = false;
     }
 
     static void MainMenuScene()
@@ -71,7 +80,10 @@ public static class Scenes
         menu.TWButton = Art("TWButton", new Vector3(-430, -290, 10), 80, 80, false);
         menu.FollowUs = Art("FollowUs", new Vector3(-475, -220, 10), 200, 50, false);
         menu.Privolix = Art("Privolix", new Vector3(500, -300, 10), 160, 60, false);
-        menu.giftizButton = Art("GiftizButton", new Vector3(520, 300, 10), 100, 100, false, typeof(PackedSprite), typeof(GiftizButton));
+        GameObject giftiz = Spawn("Prefabs/HUD/GiftizButton", "GiftizButton", typeof(PackedSprite), typeof(MeshRenderer), typeof(GiftizButton));
+        giftiz.transform.position = new Vector3(520, 300, 10);
+        giftiz.SetActiveRecursively(false);
+        menu.giftizButton = giftiz;
     }
 
     static void GameScene()

@@ -310,6 +310,9 @@ public class MainMenu : Menu
             HudManager.OpenFirstMenu(1);
 
             started = true;
+
+            // Back from a game: the first rating prompt (no-op once asked or rated).
+            RateOurGame.Singleton.Ask(false);
         }
 
 

@@ -26,7 +26,7 @@ public static class Objective
 
     static float levelStartTime = float.NaN;
     static int levelTheme = -1, levelIndex = -1;
-    static float lastSeenTime = 0;
+    static Object levelLoader = null;
 
     static int stars = 0;
     static bool stored = false;
@@ -204,20 +204,21 @@ public static class Objective
 
     /// <summary>
     /// Starts the counts over when another level, or the same level again, has started since the
-    /// last call: the loader's start time or level changed, or the clock went back (a new run).
+    /// last call: the loader's start time or level changed, or another loader runs (a new scene).
     /// </summary>
     static void SyncLevel()
     {
+        Object loader = Object.FindObjectOfType(typeof(LevelLoader));
+
         bool restarted = LevelLoader.startTime != levelStartTime
             || LevelLoader.currentTheme != levelTheme
             || LevelLoader.currentLevel != levelIndex
-            || Time.time < lastSeenTime;
-
-        lastSeenTime = Time.time;
+            || !ReferenceEquals(loader, levelLoader);
 
         if (!restarted)
             return;
 
+        levelLoader = loader;
         levelStartTime = LevelLoader.startTime;
         levelTheme = LevelLoader.currentTheme;
         levelIndex = LevelLoader.currentLevel;

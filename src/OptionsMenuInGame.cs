@@ -172,6 +172,7 @@ public class OptionsMenuInGame : Menu
             }
         }
 
-        transform.localPosition = currentPos + (Camera.main.transform.position + Vector3.forward * 50);
+        // Scales with the camera and follows it, as the other menus do.
+        base.LateUpdateFunction();
     }
 }

@@ -91,14 +91,15 @@ public class TextSprite : MonoBehaviour
     }
 
     /// <summary>
-    /// True when the text has glyphs on screen: built, not hidden by SetActive, and its object and
-    /// all its parents active.
+    /// True when the text has glyphs on screen: built, not hidden by SetActive, not faded out by
+    /// SetColor, its object and all its parents active, and a glyph renderer enabled (a trigger
+    /// switches the renderers themselves).
     /// </summary>
     public bool Visible
     {
         get
         {
-            if (!shown || glyphs.Count == 0)
+            if (!shown || glyphs.Count == 0 || (colored && color.a <= 0))
                 return false;
 
             for (Transform t = transform; t != null; t = t.parent)
@@ -106,7 +107,13 @@ public class TextSprite : MonoBehaviour
                 if (!t.gameObject.active)
                     return false;
             }
-            return true;
+
+            foreach (FontRect glyph in glyphs)
+            {
+                if (glyph != null && glyph.renderer.enabled)
+                    return true;
+            }
+            return false;
         }
     }
 

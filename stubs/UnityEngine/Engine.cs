@@ -53,17 +53,9 @@ namespace UnityEngine
                 if (!g.m_destroyed && g.m_transform.m_parent == null && !g.m_dontDestroy) DestroyNow(g);
             s_pendingDestroy.RemoveAll(p => !Object.Alive(p.Key));
             Application.s_loadedLevelName = name;
-            int i = 0; Application.s_loadedLevel = 0;
-            foreach (var k in s_scenes.Keys) { if (k == name) Application.s_loadedLevel = i; i++; }
             Time.s_levelLoadTime = Time.s_time;
             Compact();
             builder?.Invoke();
-            foreach (var c in s_components.ToArray())
-                if (c is MonoBehaviour mb && !mb.m_destroyed && mb.m_go.Live)
-                {
-                    var m = Messages.Get(mb.GetType()).OnLevelWasLoaded;
-                    if (m != null) Call(mb, m, Application.s_loadedLevel);
-                }
         }
 
         /// <summary>Steps one frame of dt seconds (scaled by Time.timeScale).</summary>
@@ -93,7 +85,6 @@ namespace UnityEngine
             }
             RunStarts();
             ForEachBehaviour(Msg.Update);
-            RunCoroutines();
             RunInvokes();
             AdvanceBuiltins(Time.s_deltaTime);
             ForEachBehaviour(Msg.LateUpdate);
@@ -155,7 +146,7 @@ namespace UnityEngine
             foreach (var g in s_templates) MarkDestroyed(g);
             s_objects.Clear(); s_templates.Clear(); s_components.Clear(); s_assets.Clear();
             s_pendingDestroy.Clear(); s_scenes.Clear(); s_pendingLevel = null;
-            s_invokes.Clear(); s_coroutines.Clear();
+            s_invokes.Clear();
             Events.Clear(); Labels.Clear(); Logs.Clear(); Errors.Clear();
             ScreenWidth = 960; ScreenHeight = 640;
             Time.ResetAll(); Input.ResetAll(); Physics.ResetAll();
@@ -301,7 +292,7 @@ namespace UnityEngine
             if (!g.m_template) s_components.Add(c);
         }
 
-        /// <summary>Sends Awake (and OnEnable/OnDisable) to every component of the subtree whose state changed.</summary>
+        /// <summary>Sends Awake to every component of the subtree that has not had it.</summary>
         internal static void Refresh(GameObject root)
         {
             if (root == null || root.m_destroyed || root.m_template || root.m_building) return;
@@ -315,7 +306,7 @@ namespace UnityEngine
             foreach (var ch in t.m_children.ToArray()) RefreshTree(ch);
         }
 
-        // Awake (once, when its object is live), then OnEnable/OnDisable as its state needs.
+        // Awake (once, when its object is live).
         static void AwakeOne(Component c)
         {
             var g = c.m_go;
@@ -341,12 +332,6 @@ namespace UnityEngine
             var g = mb.m_go;
             if (g == null || g.m_template || g.m_building) return;
             if (!mb.m_awoken && g.Live) { AwakeOne(mb); return; }
-            bool should = mb.m_awoken && mb.enabled && g.Live;
-            if (should == mb.m_enableSent) return;
-            mb.m_enableSent = should;
-            var msgs = Messages.Get(mb.GetType());
-            var m = should ? msgs.OnEnable : msgs.OnDisable;
-            if (m != null) Call(mb, m, null);
         }
 
         enum Msg { FixedUpdate, Update, LateUpdate, OnGUI }
@@ -399,9 +384,7 @@ namespace UnityEngine
         {
             try
             {
-                object r = m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg });
-                if (r is IEnumerator it && m.ReturnType != typeof(void)) { StartCoroutine(mb, it); return null; }
-                return r;
+                return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg });
             }
             catch (TargetInvocationException e) { Report(e.InnerException ?? e, mb); }
             catch (Exception e) when (!(e is TargetInvocationException)) { Report(e, mb); }
@@ -433,8 +416,8 @@ namespace UnityEngine
             static readonly Dictionary<Type, Messages> s_cache = new Dictionary<Type, Messages>();
             readonly Type m_type;
             readonly Dictionary<string, MethodInfo> m_byName = new Dictionary<string, MethodInfo>();
-            public MethodInfo Awake, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDestroy, OnEnable, OnDisable,
-                OnTriggerEnter, OnTriggerStay, OnTriggerExit, OnLevelWasLoaded;
+            public MethodInfo Awake, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDestroy,
+                OnTriggerEnter, OnTriggerStay, OnTriggerExit;
 
             public static Messages Get(Type t)
             {
@@ -446,9 +429,9 @@ namespace UnityEngine
                 m_type = t;
                 Awake = Find("Awake", null); Start = Find("Start", null); Update = Find("Update", null);
                 FixedUpdate = Find("FixedUpdate", null); LateUpdate = Find("LateUpdate", null); OnGUI = Find("OnGUI", null);
-                OnDestroy = Find("OnDestroy", null); OnEnable = Find("OnEnable", null); OnDisable = Find("OnDisable", null);
+                OnDestroy = Find("OnDestroy", null);
                 OnTriggerEnter = Find("OnTriggerEnter", typeof(Collider)); OnTriggerStay = Find("OnTriggerStay", typeof(Collider));
-                OnTriggerExit = Find("OnTriggerExit", typeof(Collider)); OnLevelWasLoaded = Find("OnLevelWasLoaded", typeof(int));
+                OnTriggerExit = Find("OnTriggerExit", typeof(Collider));
             }
             // A message method: declared in a script class (not in the engine), instance, no parameters or one of argType.
             MethodInfo Find(string name, Type argType)
@@ -511,57 +494,7 @@ namespace UnityEngine
             }
         }
 
-        // ---------------------------------------------------------------- coroutines
 
-        sealed class CoroutineState { public MonoBehaviour mb; public IEnumerator root; public Stack<IEnumerator> stack = new Stack<IEnumerator>(); public float waitUntil; public Coroutine waitFor; public Coroutine handle; }
-        static readonly List<CoroutineState> s_coroutines = new List<CoroutineState>();
-
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
-        {
-            if (routine == null) return null;
-            var s = new CoroutineState { mb = mb, root = routine, handle = new Coroutine() };
-            s.stack.Push(routine);
-            if (Advance(s)) s_coroutines.Add(s);
-            return s.handle;
-        }
-        internal static void StopCoroutines(MonoBehaviour mb, IEnumerator routine, Coroutine handle)
-        {
-            foreach (var s in s_coroutines.ToArray())
-                if (ReferenceEquals(s.mb, mb) && (routine == null || ReferenceEquals(s.root, routine)) && (handle == null || ReferenceEquals(s.handle, handle)))
-                { s.handle.m_done = true; s_coroutines.Remove(s); }
-        }
-        // Runs the coroutine to its next yield; false when it has finished.
-        static bool Advance(CoroutineState s)
-        {
-            while (s.stack.Count > 0)
-            {
-                var top = s.stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception e) { Report(e, s.mb); s.handle.m_done = true; return false; }
-                if (!more) { s.stack.Pop(); continue; }
-                var y = top.Current;
-                s.waitUntil = 0f; s.waitFor = null;
-                if (y is WaitForSeconds w) s.waitUntil = Time.s_time + w.m_seconds;
-                else if (y is Coroutine c) s.waitFor = c;
-                else if (y is IEnumerator nested) { s.stack.Push(nested); continue; }
-                return true;
-            }
-            s.handle.m_done = true;
-            return false;
-        }
-        static void RunCoroutines()
-        {
-            foreach (var s in s_coroutines.ToArray())
-            {
-                if (!s_coroutines.Contains(s)) continue;
-                if (s.mb.m_destroyed) { s_coroutines.Remove(s); s.handle.m_done = true; continue; }
-                if (!s.mb.m_go.Live) continue;
-                if (s.waitUntil > Time.s_time) continue;
-                if (s.waitFor != null && !s.waitFor.m_done) continue;
-                if (!Advance(s)) s_coroutines.Remove(s);
-            }
-        }
 
         // ---------------------------------------------------------------- destroy
 
@@ -622,7 +555,6 @@ namespace UnityEngine
             if (c is MonoBehaviour mb && mb.m_awoken)
             {
                 var t = Messages.Get(mb.GetType());
-                if (mb.m_enableSent) { mb.m_enableSent = false; if (t.OnDisable != null) Call(mb, t.OnDisable, null); }
                 if (t.OnDestroy != null) Call(mb, t.OnDestroy, null);
             }
         }
@@ -640,7 +572,6 @@ namespace UnityEngine
             s_compactNeeded = false;
             s_objects.RemoveAll(g => g.m_destroyed);
             s_components.RemoveAll(c => c.m_destroyed);
-            s_coroutines.RemoveAll(s => s.mb.m_destroyed);
             s_invokes.RemoveAll(e => e.mb.m_destroyed);
         }
 

@@ -303,7 +303,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NoClone] internal bool m_started;
-        [NoClone] internal bool m_enableSent;
         public bool useGUILayout = true;
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
@@ -313,16 +312,6 @@ namespace UnityEngine
         public bool IsInvoking() => Engine.IsInvoking(this, null);
         public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var r = Engine.CallByName(this, methodName, value) as IEnumerator;
-            return r == null ? null : StartCoroutine(r);
-        }
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, routine, null);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, null, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, null, null);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -472,18 +461,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
     }
 
-    public sealed class Coroutine
-    {
-        internal bool m_done;
-    }
-    public class YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float m_seconds;
-        public WaitForSeconds(float seconds) { m_seconds = seconds; }
-    }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute

@@ -284,9 +284,8 @@ namespace UnityEngine
     public static class Application
     {
         internal static string s_loadedLevelName = "";
-        internal static int s_loadedLevel;
 
-        internal static void ResetAll() { s_loadedLevelName = ""; s_loadedLevel = 0; targetFrameRate = -1; }
+        internal static void ResetAll() { s_loadedLevelName = ""; targetFrameRate = -1; }
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
@@ -295,7 +294,6 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
         public static string loadedLevelName => s_loadedLevelName;
-        public static int loadedLevel => s_loadedLevel;
         public static bool isLoadingLevel => false;
         public static string dataPath => AppContext.BaseDirectory;
         public static string persistentDataPath => AppContext.BaseDirectory;

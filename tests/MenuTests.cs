@@ -1,0 +1,194 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The main menu, options, credits and level select, played from the boot.</summary>
+public class MenuTests
+{
+    static T Find<T>() where T : Object
+    {
+        return (T)Object.FindObjectOfType(typeof(T));
+    }
+
+    /// <summary>Taps the middle of a button at its place on screen, which must be on the screen.</summary>
+    static void Tap(Component button)
+    {
+        Vector3 p = Player.ToScreen(button.transform.position);
+        Assert.InRange(p.x, 0, Screen.width);
+        Assert.InRange(p.y, 0, Screen.height);
+        new Player().Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y));
+        Engine.Run(1.5f);
+    }
+
+    /// <summary>Boots, lets the intro end, taps past the title and waits for the main menu.</summary>
+    static void ToMainMenu(string prefsFile = null)
+    {
+        Scenes.Boot("mainmenu", prefsFile);
+        Engine.Run(1.5f);
+        new Player().Run("tap 480 320");
+        Engine.Run(1.5f);
+    }
+
+    static bool MusicPlaying()
+    {
+        AudioSource music = GameObject.Find("Music").audio;
+        return music.isPlaying && music.volume > 0;
+    }
+
+    [Fact]
+    public void BootShowsTitleThenTapOpensMainMenuWithMusic()
+    {
+        Scenes.Boot();
+        Engine.Run(1.5f);
+        float a = Find<AlphaPulse>().Alpha;
+        Engine.Run(0.4f);
+        Assert.NotEqual(a, Find<AlphaPulse>().Alpha);
+        Assert.Equal(new[] { "TITLE" }, Player.Menus());
+        Assert.Equal(new[] { "tap to start" }, Player.Texts());
+        Assert.True(MusicPlaying());
+
+        new Player().Run("tap 480 320");
+        Engine.Run(1.5f);
+
+        Assert.Equal(new[] { "MAIN_MENU" }, Player.Menus());
+        Assert.Equal(new[] { "Start", "Options", "Credits" }, Player.Texts());
+        Assert.True(MusicPlaying());
+    }
+
+    [Fact]
+    public void OptionsTogglesAreKeptAcrossRuns()
+    {
+        string prefs = Path.GetTempFileName();
+        try
+        {
+            ToMainMenu(prefs);
+            Tap(Find<OptionsButton>());
+            Tap(Find<MusicButton>());
+            Tap(Find<SFXButton>());
+            Assert.False(MusicPlaying());
+            Assert.Equal(0, PlayerPrefs.GetInt("Music"));
+            Assert.Equal(0, PlayerPrefs.GetInt("SFX"));
+            Assert.Equal(new[] { "Music off", "Sound off", "Back" }, Player.Texts());
+            Engine.Events.Clear();
+            AudioManager.Play(AudioManager.SFX.STAR_PICKUP);
+            Assert.Empty(Engine.Events);
+
+            Tap(Find<BackButtonOptions>());
+            Assert.Equal(new[] { "MAIN_MENU" }, Player.Menus());
+
+            // The next run reads both settings back.
+            ToMainMenu(prefs);
+            Assert.False(MusicPlaying());
+            Tap(Find<OptionsButton>());
+            Assert.Equal(new[] { "Music off", "Sound off", "Back" }, Player.Texts());
+            Tap(Find<MusicButton>());
+            Assert.True(MusicPlaying());
+        }
+        finally
+        {
+            Engine.PrefsFile = null;
+            File.Delete(prefs);
+        }
+    }
+
+    [Fact]
+    public void CreditsOpensAndBackReturns()
+    {
+        ToMainMenu();
+        Tap(Find<CreditsButton>());
+        Assert.Equal(new[] { "CREDITS_MENU" }, Player.Menus());
+        Assert.Contains("Thanks for playing!", Player.Texts());
+
+        Tap(Find<BackButtonOptions>());
+        Assert.Equal(new[] { "MAIN_MENU" }, Player.Menus());
+        Assert.Equal(new[] { "Start", "Options", "Credits" }, Player.Texts());
+    }
+
+    static LevelButton Level(int theme, int level)
+    {
+        return Object.FindObjectsOfType(typeof(LevelButton)).Cast<LevelButton>().Single(b => b.theme == theme && b.level == level);
+    }
+
+    [Fact]
+    public void LevelSelectSwipesToThemeAndLoadsLevel()
+    {
+        ToMainMenu();
+        Tap(Find<StartButton>());
+        Assert.Equal("Terrarium", Player.Texts()[0]);
+        Assert.Equal("1", Player.Texts().Last());
+
+        new Player().Run("drag 800 320 200 320");
+        Engine.Run(1);
+        Assert.Equal("Mystic", Player.Texts()[0]);
+        Assert.Equal("2", Player.Texts().Last());
+
+        Tap(Level(1, 2));
+        Engine.Run(2);
+        Assert.Equal("game", Application.loadedLevelName);
+        Assert.Contains("2-3", Player.Texts());
+        Assert.False(MenuTransition.Covering);
+    }
+
+    [Fact]
+    public void LevelMenuOpensOnNextThemeAfterLastLevel()
+    {
+        Scenes.BootLevel(0, 20);
+        Engine.Run(3);
+        Tap(Find<MenuButton>());
+        Tap(Find<SkipButton>());
+        Engine.Run(1.5f);
+
+        Assert.Equal("mainmenu", Application.loadedLevelName);
+        Assert.Contains("LEVEL_MENU", Player.Menus());
+        Assert.Equal("Mystic", Player.Texts()[0]);
+    }
+
+    [Theory]
+    [InlineData(0, "drag 200 320 800 320", "Terrarium")]
+    [InlineData(3, "drag 800 320 200 320", "Jungle")]
+    public void SwipePastTheEndStaysOnPage(int theme, string swipe, string title)
+    {
+        ToMainMenu();
+        LevelMenu.startingOffset = -1200 * theme;
+        Tap(Find<StartButton>());
+        new Player().Run(swipe);
+        Engine.Run(1);
+
+        Assert.Equal(title, Player.Texts()[0]);
+        Assert.Equal("" + (theme + 1), Player.Texts().Last());
+    }
+
+    [Fact]
+    public void DragOverLevelButtonDoesNotPressIt()
+    {
+        ToMainMenu();
+        Tap(Find<StartButton>());
+        Vector3 p = Player.ToScreen(Level(0, 3).transform.position);
+        Player player = new Player();
+        player.Run(string.Format(CultureInfo.InvariantCulture, "press {0} {1}", p.x, p.y));
+        player.Run(string.Format(CultureInfo.InvariantCulture, "move {0} {1}", p.x + 40, p.y));
+        player.Run(string.Format(CultureInfo.InvariantCulture, "move {0} {1}", p.x, p.y));
+        player.Run("release");
+        Engine.Run(1.5f);
+
+        Assert.Equal("mainmenu", Application.loadedLevelName);
+        Assert.Equal(new[] { "LEVEL_MENU" }, Player.Menus());
+    }
+
+    [Theory]
+    [InlineData(-1, true)]
+    [InlineData(0, false)]
+    public void MusicFollowsPreferenceAndPlaysWithoutOne(int stored, bool plays)
+    {
+        Scenes.Boot();
+        if (stored >= 0)
+            PlayerPrefs.SetInt("Music", stored);
+        Engine.Run(1.5f);
+
+        Assert.Equal(plays, MusicPlaying());
+        Assert.Equal(plays, GameObject.Find("Music").audio.isPlaying);
+    }
+}
