@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine's player loop (object registry, script messages, Invoke,
-// coroutines, destroys, level loading) plus the small host API that the example and the tests
+// destroys, level loading) plus the small host API that the example and the tests
 // use to drive it, written for this game's scripts.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -107,17 +106,11 @@ namespace UnityEngine
         /// <summary>Mouse position in screen pixels ((0,0) bottom-left) and button 0; also drives
         /// "Fire1" and, while down, one touch (unless SetTouches set some).</summary>
         public static void SetMouse(Vector3 screenPos, bool down) => Input.SetMouse(screenPos, down);
-        public static void SetMouseButton(int button, bool down) => Input.SetMouseButton(button, down);
         /// <summary>Axis "Mouse ScrollWheel" for the next frame only.</summary>
         public static void SetScroll(float value) => Input.SetScroll(value);
         public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
         /// <summary>Touches by screen position (for a pinch); no arguments = back to the mouse-driven touch.</summary>
         public static void SetTouches(params Vector2[] positions) => Input.SetTouches(positions);
-        /// <summary>A named button ("Fire2", ...), also GetAxis(name) = 1 while down.</summary>
-        public static void SetButton(string name, bool down) => Input.SetButton(name, down);
-        /// <summary>Overrides Input.GetAxis(name) until changed.</summary>
-        public static void SetAxis(string name, float value) => Input.SetAxis(name, value);
-        public static void SetAcceleration(Vector3 value) => Input.SetAcceleration(value);
 
         /// <summary>PlayerPrefs file (null = memory only): loaded when set, saved on every change.</summary>
         public static string PrefsFile { get => PlayerPrefs.File; set => PlayerPrefs.File = value; }
@@ -128,15 +121,6 @@ namespace UnityEngine
         public static bool WebEnabled = true;
         /// <summary>WWW request timeout in seconds.</summary>
         public static float WebTimeout = 3f;
-        /// <summary>Name of the scene currently loaded (Application.loadedLevelName).</summary>
-        public static string CurrentScene => Application.s_loadedLevelName;
-
-        internal static string SceneName(int index)
-        {
-            int i = 0;
-            foreach (var k in s_scenes.Keys) { if (i == index) return k; i++; }
-            return null;
-        }
 
         /// <summary>Destroys everything and restores every engine setting to its default.</summary>
         public static void Reset()
@@ -399,18 +383,6 @@ namespace UnityEngine
             if (RethrowExceptions) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
         }
 
-        /// <summary>Calls a method by name (public or private, parameterless or with one argument).</summary>
-        internal static object CallByName(MonoBehaviour mb, string name, object arg)
-        {
-            var m = Messages.Get(mb.GetType()).ByName(name);
-            if (m == null) return null;
-            if (m.GetParameters().Length > 1) return null;
-            try { return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new[] { arg }); }
-            catch (TargetInvocationException e) { Report(e.InnerException ?? e, mb); }
-            catch (ArgumentException e) { Report(e, mb); }
-            return null;
-        }
-
         internal sealed class Messages
         {
             static readonly Dictionary<Type, Messages> s_cache = new Dictionary<Type, Messages>();
@@ -475,8 +447,6 @@ namespace UnityEngine
             }
             s_invokes.Add(new InvokeEntry { mb = mb, name = name, due = Time.time + delay, repeat = repeat, seq = ++s_invokeSeq });
         }
-        internal static void CancelInvoke(MonoBehaviour mb, string name) => s_invokes.RemoveAll(e => ReferenceEquals(e.mb, mb) && (name == null || e.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => s_invokes.Exists(e => ReferenceEquals(e.mb, mb) && (name == null || e.name == name));
 
         static void RunInvokes()
         {
@@ -486,7 +456,7 @@ namespace UnityEngine
             due.Sort((a, b) => a.due != b.due ? a.due.CompareTo(b.due) : a.seq.CompareTo(b.seq));
             foreach (var e in due)
             {
-                if (!s_invokes.Remove(e)) continue;  // cancelled meanwhile
+                if (!s_invokes.Remove(e)) continue;
                 if (e.mb.m_destroyed) continue;
                 if (e.repeat > 0f) { e.due += e.repeat; if (e.due <= now) e.due = now + e.repeat; s_invokes.Add(e); }
                 var m = Messages.Get(e.mb.GetType()).ByName(e.name);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2 }
 
     public struct Touch
     {
@@ -45,9 +45,6 @@ namespace UnityEngine
         static Touch[] s_touches = new Touch[0];
         static Vector3 s_acceleration;
 
-        public static bool multiTouchEnabled = true;
-        public static bool simulateMouseWithTouches = true;
-
         internal static void ResetAll()
         {
             s_mouse = s_prevMouse = s_mouseFramePos = Vector3.zero;
@@ -61,13 +58,9 @@ namespace UnityEngine
 
         // host setters (through Engine)
         internal static void SetMouse(Vector3 pos, bool down) { s_mouse = pos; s_mouseState[0] = down; }
-        internal static void SetMouseButton(int button, bool down) { if (button >= 0 && button < 3) s_mouseState[button] = down; }
         internal static void SetScroll(float v) { s_scroll = v; }
         internal static void SetKey(KeyCode k, bool down) { if (down) s_keys.Add(k); else s_keys.Remove(k); }
-        internal static void SetButton(string name, bool down) { s_buttons[name] = down; }
-        internal static void SetAxis(string name, float v) { s_axes[name] = v; }
         internal static void SetTouches(Vector2[] positions) { s_touchPositions = positions == null || positions.Length == 0 ? null : (Vector2[])positions.Clone(); }
-        internal static void SetAcceleration(Vector3 a) { s_acceleration = a; }
 
         // The frame's input is fixed when it starts; queries between frames see the last frame's.
         internal static void BeginFrame()
@@ -97,20 +90,10 @@ namespace UnityEngine
         public static Vector3 acceleration => s_acceleration;
         public static int touchCount => s_touches.Length;
         public static Touch[] touches => (Touch[])s_touches.Clone();
-        public static Touch GetTouch(int index) => s_touches[index];
-        public static bool anyKey => s_keysFrame.Count > 0 || s_mouseFrame[0] || s_mouseFrame[1] || s_mouseFrame[2];
-        public static bool anyKeyDown { get { foreach (var k in s_keysFrame) if (!s_keysPrev.Contains(k)) return true; for (int i = 0; i < 3; i++) if (GetMouseButtonDown(i)) return true; return false; } }
 
         public static bool GetMouseButton(int b) => b >= 0 && b < 3 && s_mouseFrame[b];
-        public static bool GetMouseButtonDown(int b) => b >= 0 && b < 3 && s_mouseFrame[b] && !s_mousePrev[b];
-        public static bool GetMouseButtonUp(int b) => b >= 0 && b < 3 && !s_mouseFrame[b] && s_mousePrev[b];
 
         public static bool GetKey(KeyCode k) => s_keysFrame.Contains(k) || (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2 && GetMouseButton(k - KeyCode.Mouse0));
-        public static bool GetKeyDown(KeyCode k) => (s_keysFrame.Contains(k) && !s_keysPrev.Contains(k)) || (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2 && GetMouseButtonDown(k - KeyCode.Mouse0));
-        public static bool GetKeyUp(KeyCode k) => (!s_keysFrame.Contains(k) && s_keysPrev.Contains(k)) || (k >= KeyCode.Mouse0 && k <= KeyCode.Mouse2 && GetMouseButtonUp(k - KeyCode.Mouse0));
-        public static bool GetKey(string name) => Enum.TryParse(name, true, out KeyCode k) && GetKey(k);
-        public static bool GetKeyDown(string name) => Enum.TryParse(name, true, out KeyCode k) && GetKeyDown(k);
-        public static bool GetKeyUp(string name) => Enum.TryParse(name, true, out KeyCode k) && GetKeyUp(k);
 
         static bool Button(Dictionary<string, bool> set, bool[] mouse, string name)
         {
@@ -122,7 +105,6 @@ namespace UnityEngine
         }
         public static bool GetButton(string name) => Button(s_buttonsFrame, s_mouseFrame, name);
         public static bool GetButtonDown(string name) => Button(s_buttonsFrame, s_mouseFrame, name) && !Button(s_buttonsPrev, s_mousePrev, name);
-        public static bool GetButtonUp(string name) => !Button(s_buttonsFrame, s_mouseFrame, name) && Button(s_buttonsPrev, s_mousePrev, name);
 
         public static float GetAxis(string name)
         {
@@ -138,8 +120,6 @@ namespace UnityEngine
             }
             return 0f;
         }
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static void ResetInputAxes() { s_axes.Clear(); }
     }
 
     public static class Time
@@ -151,16 +131,10 @@ namespace UnityEngine
         public static float time => s_inFixed ? s_fixedTime : s_time;
         public static float deltaTime => s_inFixed ? fixedDeltaTime : s_deltaTime;
         public static float unscaledDeltaTime => s_unscaledDeltaTime;
-        public static float smoothDeltaTime => s_deltaTime;
-        public static float fixedTime => s_fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float realtimeSinceStartup => s_realtime;
-        public static float unscaledTime => s_realtime;
-        public static float timeSinceLevelLoad => s_time - s_levelLoadTime;
         public static int frameCount => s_frameCount;
         public static float timeScale { get; set; } = 1f;
-        public static int captureFramerate { get; set; }
 
         internal static void ResetAll()
         {
@@ -173,31 +147,18 @@ namespace UnityEngine
     public static class Random
     {
         internal static System.Random s_rng = new System.Random(1);
-        public static int seed { set => s_rng = new System.Random(value); get => 0; }
-        public static void InitState(int s) => s_rng = new System.Random(s);
         /// <summary>Inclusive range.</summary>
         public static float Range(float min, float max) => min + (float)s_rng.NextDouble() * (max - min);
         /// <summary>Max is exclusive.</summary>
         public static int Range(int min, int max) => max <= min ? min : s_rng.Next(min, max);
         public static float value => (float)s_rng.NextDouble();
-        public static Vector2 insideUnitCircle { get { float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
-        public static Vector3 onUnitSphere { get { var v = new Vector3(Gauss(), Gauss(), Gauss()); return v.sqrMagnitude < 1e-12f ? Vector3.up : v.normalized; } }
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-        static float Gauss() { double u1 = 1.0 - s_rng.NextDouble(), u2 = s_rng.NextDouble(); return (float)(Math.Sqrt(-2.0 * Math.Log(u1)) * Math.Cos(2.0 * Math.PI * u2)); }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("warning: ", message);
         public static void LogError(object message) { Write("error: ", message); }
-        public static void LogError(object message, Object context) { Write("error: ", message); }
-        public static void LogException(Exception e) { Write("error: ", e); }
-        public static void LogException(Exception e, Object context) { Write("error: ", e); }
         static void Write(string prefix, object message)
         {
             string s = prefix + (message == null ? "Null" : message.ToString());
@@ -210,12 +171,6 @@ namespace UnityEngine
             else if (Engine.PrintLogs) Console.WriteLine(s);
         }
         public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void Break() { }
     }
 }

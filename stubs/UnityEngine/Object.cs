@@ -23,7 +23,6 @@ namespace UnityEngine
         }
 
         public virtual string name { get => m_name ?? ""; set => m_name = value; }
-        public int GetInstanceID() => m_id;
 
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.m_destroyed;
         public static implicit operator bool(Object o) => Alive(o);
@@ -50,10 +49,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
-        public static void DestroyObject(Object obj) => Destroy(obj, 0f);
-        public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -62,7 +58,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, rotation);
 
         public static Object FindObjectOfType(Type type) { var a = Engine.FindObjects(type, true); return a.Length > 0 ? a[0] : null; }
@@ -104,11 +99,9 @@ namespace UnityEngine
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
         public int layer { get => m_layer; set => m_layer = value; }
         public bool isStatic { get => m_isStatic; set => m_isStatic = value; }
-        public bool CompareTag(string t) => m_tag == t;
 
         /// <summary>The object's own active flag (the old API's meaning).</summary>
         public bool active { get => m_active; set => SetActive(value); }
-        public bool activeSelf => m_active;
         public bool activeInHierarchy
         {
             get
@@ -158,14 +151,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type) { var t = Engine.FindType(type); return t == null ? null : GetComponent(t); }
-        public Component[] GetComponents(Type type)
-        {
-            var r = new List<Component>();
-            foreach (var c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) r.Add(c);
-            return r.ToArray();
-        }
-        public T[] GetComponents<T>() { var a = GetComponents(typeof(T)); var r = new T[a.Length]; for (int i = 0; i < a.Length; i++) r[i] = (T)(object)a[i]; return r; }
 
         public Component GetComponentInChildren(Type type)
         {
@@ -189,16 +174,6 @@ namespace UnityEngine
             for (int i = 0; i < a.Length; i++) r[i] = (T)(object)a[i];
             return r;
         }
-        public Component GetComponentInParent(Type type)
-        {
-            for (var t = m_transform; t != null; t = t.m_parent)
-            {
-                var c = t.m_go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 
         // Depth first; objects whose own active flag is off are skipped (the old API's rule).
         static bool Collect(Transform t, Type type, bool includeInactive, List<Component> l, bool firstOnly)
@@ -214,33 +189,8 @@ namespace UnityEngine
         public Renderer renderer => GetComponent<Renderer>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public AudioSource audio => GetComponent<AudioSource>();
-        public Collider collider => GetComponent<Collider>();
-        public Camera camera => GetComponent<Camera>();
-        public Animation animation => GetComponent<Animation>();
-        public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null);
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (var c in m_components.ToArray())
-                if (c is MonoBehaviour mb && !mb.m_destroyed) Engine.CallByName(mb, methodName, value);
-        }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null);
-        public void BroadcastMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value);
-            foreach (var ch in m_transform.m_children.ToArray()) if (ch.m_go.m_active) ch.m_go.BroadcastMessage(methodName, value);
-        }
 
         public static GameObject Find(string name) => Engine.FindGameObject(name);
-        public static GameObject FindWithTag(string tag) { var a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var r = new List<GameObject>();
-            foreach (var g in Engine.s_objects) if (g.Live && g.m_tag == tag) r.Add(g);
-            return r.ToArray();
-        }
     }
 
     public class Component : Object
@@ -252,36 +202,18 @@ namespace UnityEngine
         public Transform transform => m_go?.m_transform;
         public override string name { get => m_go != null ? m_go.name : base.name; set { if (m_go != null) m_go.name = value; else base.name = value; } }
         public string tag { get => m_go?.tag; set { if (m_go != null) m_go.tag = value; } }
-        public bool CompareTag(string t) => m_go != null && m_go.tag == t;
         /// <summary>Old API: the GameObject's own active flag.</summary>
         public bool active { get => m_go != null && m_go.active; set { if (m_go != null) m_go.active = value; } }
 
-        public Component GetComponent(Type type) => m_go?.GetComponent(type);
         public T GetComponent<T>() => m_go == null ? default : m_go.GetComponent<T>();
-        public Component GetComponent(string type) => m_go?.GetComponent(type);
-        public Component[] GetComponents(Type type) => m_go?.GetComponents(type);
-        public T[] GetComponents<T>() => m_go?.GetComponents<T>();
-        public Component GetComponentInChildren(Type type) => m_go?.GetComponentInChildren(type);
         public T GetComponentInChildren<T>() => m_go == null ? default : m_go.GetComponentInChildren<T>();
-        public Component[] GetComponentsInChildren(Type type) => m_go?.GetComponentsInChildren(type);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => m_go?.GetComponentsInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>() => m_go?.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go?.GetComponentsInChildren<T>(includeInactive);
-        public Component GetComponentInParent(Type type) => m_go?.GetComponentInParent(type);
-        public T GetComponentInParent<T>() => m_go == null ? default : m_go.GetComponentInParent<T>();
 
         public Renderer renderer => GetComponent<Renderer>();
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
         public AudioSource audio => GetComponent<AudioSource>();
         public Collider collider => GetComponent<Collider>();
         public Camera camera => GetComponent<Camera>();
-        public Animation animation => GetComponent<Animation>();
-        public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-
-        public void SendMessage(string methodName) => m_go?.SendMessage(methodName, null);
-        public void SendMessage(string methodName, object value) => m_go?.SendMessage(methodName, value);
-        public void BroadcastMessage(string methodName) => m_go?.BroadcastMessage(methodName, null);
-        public void BroadcastMessage(string methodName, object value) => m_go?.BroadcastMessage(methodName, value);
 
         /// <summary>Engine-side Awake of built-in components (e.g. AudioSource.playOnAwake).</summary>
         internal virtual void EngineAwake() { }
@@ -297,20 +229,13 @@ namespace UnityEngine
             get => m_enabled;
             set { if (m_enabled == value) return; m_enabled = value; if (m_go != null) Engine.SyncEnabled(this); }
         }
-        public bool isActiveAndEnabled => m_enabled && m_go != null && m_go.Live;
     }
 
     public class MonoBehaviour : Behaviour
     {
         [NoClone] internal bool m_started;
-        public bool useGUILayout = true;
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 
 
         public static void print(object message) => Debug.Log(message);
@@ -327,7 +252,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => m_localPosition; set => m_localPosition = value; }
         public Quaternion localRotation { get => m_localRotation; set => m_localRotation = value.normalized; }
         public Vector3 localScale { get => m_localScale; set => m_localScale = value; }
-        public Vector3 localEulerAngles { get => m_localRotation.eulerAngles; set => m_localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -346,21 +270,6 @@ namespace UnityEngine
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
-        public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get
-            {
-                // inverse of T*R*S = S^-1 * R^-1 * T^-1
-                var s = lossyScale;
-                var inv = new Vector3(s.x != 0 ? 1f / s.x : 0f, s.y != 0 ? 1f / s.y : 0f, s.z != 0 ? 1f / s.z : 0f);
-                var ri = Quaternion.Inverse(rotation);
-                var m = Matrix4x4.Scale(inv) * Matrix4x4.TRS(Vector3.zero, ri, Vector3.one);
-                var t = Matrix4x4.identity; var p = position; t.m03 = -p.x; t.m13 = -p.y; t.m23 = -p.z;
-                return m * t;
-            }
-        }
-
         Vector3 LocalToParent(Vector3 p) => m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
         Vector3 ParentToLocal(Vector3 p)
         {
@@ -370,15 +279,8 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
         public Vector3 TransformPoint(Vector3 p) { var v = LocalToParent(p); return m_parent == null ? v : m_parent.TransformPoint(v); }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p) => ParentToLocal(m_parent == null ? p : m_parent.InverseTransformPoint(p));
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
@@ -388,38 +290,13 @@ namespace UnityEngine
         }
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(Vector3 translation, Space relativeTo)
         {
             if (relativeTo == Space.World) position += translation;
             else position += TransformDirection(translation);
         }
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            if (relativeTo != null) position += relativeTo.TransformDirection(translation);
-            else position += translation;
-        }
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp) { var d = worldPosition - position; if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp); }
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, m_parent)) return;
@@ -438,25 +315,6 @@ namespace UnityEngine
             if (m_go != null) Engine.Refresh(m_go);
         }
         public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-        public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (ReferenceEquals(t, p)) return true; return false; }
-        public void DetachChildren() { foreach (var c in m_children.ToArray()) c.parent = null; }
-        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-        public Transform Find(string n)
-        {
-            Transform cur = this;
-            foreach (var part in n.Split('/'))
-            {
-                if (part.Length == 0) continue;
-                Transform found = null;
-                foreach (var c in cur.m_children) if (!c.m_destroyed && c.name == part) { found = c; break; }
-                if (found == null) return null;
-                cur = found;
-            }
-            return cur;
-        }
-        public Transform FindChild(string n) => Find(n);
 
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
     }
@@ -467,29 +325,12 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 
     public class UnityException : Exception
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception inner) : base(message, inner) { }
     }
-    public class MissingComponentException : UnityException { public MissingComponentException(string message) : base(message) { } }
 }

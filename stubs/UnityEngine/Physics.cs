@@ -13,11 +13,9 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
     }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2 }
 
     public class Rigidbody : Component
     {
@@ -29,22 +27,12 @@ namespace UnityEngine
         public bool useGravity = true;
         public bool isKinematic;
         public bool freezeRotation;
-        public bool detectCollisions = true;
         public RigidbodyConstraints constraints;
-        public RigidbodyInterpolation interpolation;
-        public CollisionDetectionMode collisionDetectionMode;
         public float maxAngularVelocity = 7f;
         [NoClone] internal Vector3 m_force, m_impulse, m_torque;
         [NoClone] bool m_sleeping;
 
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public Vector3 worldCenterOfMass => transform.position;
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-
         public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-        public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z), ForceMode.Force);
         public void AddForce(Vector3 force, ForceMode mode)
         {
             switch (mode)
@@ -56,16 +44,8 @@ namespace UnityEngine
             }
             m_sleeping = false;
         }
-        public void AddRelativeForce(Vector3 force) => AddForce(transform.TransformDirection(force));
-        public void AddRelativeForce(Vector3 force, ForceMode mode) => AddForce(transform.TransformDirection(force), mode);
         /// <summary>Like AddForce (no torque in this stand-in).</summary>
         public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force, ForceMode.Force);
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
-        public void AddTorque(Vector3 torque) => m_torque += torque / Mathf.Max(mass, 1e-7f);
-        public void AddTorque(Vector3 torque, ForceMode mode) => AddTorque(torque);
-        public void Sleep() { m_sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { m_sleeping = false; }
-        public bool IsSleeping() => m_sleeping;
 
         internal void Integrate(float dt)
         {
@@ -96,16 +76,10 @@ namespace UnityEngine
         }
     }
 
-    public class PhysicMaterial : Object
-    {
-        public float bounciness, dynamicFriction = 0.6f, staticFriction = 0.6f;
-    }
-
     public class Collider : Component
     {
         bool m_enabled = true;
         public bool isTrigger;
-        public PhysicMaterial material, sharedMaterial;
 
         public bool enabled { get => m_enabled; set => m_enabled = value; }
 
@@ -129,16 +103,6 @@ namespace UnityEngine
         internal virtual Shape GetShape() => new Shape { center = transform.position, rotation = transform.rotation, half = Vector3.zero };
 
         public Bounds bounds { get { var s = GetShape(); return new Bounds(s.center, s.AabbExtents * 2f); } }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            if (!Usable) return false;
-            if (!GetShape().Raycast(ray.origin, ray.direction, maxDistance, out float d, out Vector3 n)) return false;
-            hitInfo = new RaycastHit { point = ray.origin + ray.direction * d, normal = n, distance = d, m_collider = this };
-            return true;
-        }
-        public Vector3 ClosestPointOnBounds(Vector3 p) => bounds.ClosestPoint(p);
     }
 
     public class BoxCollider : Collider
@@ -183,12 +147,6 @@ namespace UnityEngine
             e[Mathf.Clamp(direction, 0, 2)] = Mathf.Max(height * 0.5f, radius);
             return new Shape { center = t.TransformPoint(center), rotation = t.rotation, half = new Vector3(Mathf.Abs(e.x * s.x), Mathf.Abs(e.y * s.y), Mathf.Abs(e.z * s.z)) };
         }
-    }
-
-    public class MeshCollider : BoxCollider
-    {
-        public Mesh sharedMesh;
-        public bool convex;
     }
 
     internal struct Shape
@@ -299,30 +257,13 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
-        public Vector2 textureCoord;
-        public int triangleIndex;
         public Collider collider => m_collider;
-        public Rigidbody rigidbody => m_collider != null ? m_collider.attachedRigidbody : null;
-        public Transform transform => m_collider != null ? m_collider.transform : null;
-        public Vector3 barycentricCoordinate => Vector3.zero;
-    }
-
-    public struct LayerMask
-    {
-        int m_mask;
-        public int value { get => m_mask; set => m_mask = value; }
-        public static implicit operator int(LayerMask m) => m.m_mask;
-        public static implicit operator LayerMask(int i) => new LayerMask { m_mask = i };
-        static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_names.Length ? s_names[layer] : "";
-        public static int NameToLayer(string name) => Array.IndexOf(s_names, name);
     }
 
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         internal static void ResetAll()
@@ -339,10 +280,7 @@ namespace UnityEngine
                 if (list[i] is Collider c && c.Usable && (layerMask & (1 << c.m_go.layer)) != 0) yield return c;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) => Raycast(origin, direction, out _, Mathf.Infinity, DefaultRaycastLayers);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) => Raycast(origin, direction, out _, distance, DefaultRaycastLayers);
         public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) => Raycast(origin, direction, out _, distance, layerMask);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) => Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
         {
@@ -361,14 +299,7 @@ namespace UnityEngine
             }
             return any;
         }
-        public static bool Raycast(Ray ray) => Raycast(ray.origin, ray.direction, out _, Mathf.Infinity, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, float distance) => Raycast(ray.origin, ray.direction, out _, distance, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, float distance, int layerMask) => Raycast(ray.origin, ray.direction, out _, distance, layerMask);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) => Raycast(ray.origin, ray.direction, out hitInfo, distance, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) => Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) => RaycastAll(origin, direction, Mathf.Infinity, DefaultRaycastLayers);
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) => RaycastAll(origin, direction, distance, DefaultRaycastLayers);
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask)
         {
@@ -381,30 +312,13 @@ namespace UnityEngine
             r.Sort((a, b) => a.distance.CompareTo(b.distance));
             return r.ToArray();
         }
-        public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers);
-        public static RaycastHit[] RaycastAll(Ray ray, float distance) => RaycastAll(ray.origin, ray.direction, distance, DefaultRaycastLayers);
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) => RaycastAll(ray.origin, ray.direction, distance, layerMask);
 
-        public static bool Linecast(Vector3 start, Vector3 end) => Linecast(start, end, out _, DefaultRaycastLayers);
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask) => Linecast(start, end, out _, layerMask);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) => Linecast(start, end, out hitInfo, DefaultRaycastLayers);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)
-            => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius) => OverlapSphere(position, radius, AllLayers);
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
             var r = new List<Collider>();
             foreach (var c in Colliders(layerMask)) if (c.GetShape().OverlapsSphere(position, radius)) r.Add(c);
             return r.ToArray();
         }
-        public static bool CheckSphere(Vector3 position, float radius) => OverlapSphere(position, radius, DefaultRaycastLayers).Length > 0;
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask) => OverlapSphere(position, radius, layerMask).Length > 0;
-
-        public static void IgnoreCollision(Collider a, Collider b) { }
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore) { }
-        public static void IgnoreLayerCollision(int a, int b) { }
-        public static void IgnoreLayerCollision(int a, int b, bool ignore) { }
 
         // ---------------------------------------------------------------- simulation step
 

@@ -14,9 +14,7 @@ namespace UnityEngine
         internal string m_text = "";
         internal byte[] m_bytes = new byte[0];
         public TextAsset() { }
-        public TextAsset(string text) { m_text = text ?? ""; m_bytes = Encoding.UTF8.GetBytes(m_text); }
         public string text => m_text;
-        public byte[] bytes => m_bytes;
         public override string ToString() => m_text;
     }
 
@@ -50,7 +48,6 @@ namespace UnityEngine
         }
 
         public static Object Load(string path) => Load(path, typeof(Object));
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (string.IsNullOrEmpty(path)) return null;
@@ -79,24 +76,7 @@ namespace UnityEngine
         }
         static int Rank(string f) { int i = Array.IndexOf(s_order, Path.GetExtension(f).ToLowerInvariant()); return i < 0 ? 99 : i; }
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static Object[] LoadAll(string path, Type type)
-        {
-            BuildIndex();
-            var prefix = path.Replace('\\', '/').Trim('/').ToLowerInvariant();
-            var r = new List<Object>();
-            foreach (var k in s_index.Keys)
-                if (prefix.Length == 0 || k == prefix || k.StartsWith(prefix + "/", StringComparison.Ordinal))
-                {
-                    var o = Load(k, type);
-                    if (o != null) r.Add(o);
-                }
-            return r.ToArray();
-        }
-
         public static Object[] FindObjectsOfTypeAll(Type type) => Engine.FindAll(type);
-        public static void UnloadAsset(Object asset) { }
-        public static void UnloadUnusedAssets() { }
 
         static Object LoadFile(string file)
         {
@@ -158,26 +138,19 @@ namespace UnityEngine
             if (ext != ".wav") return clip;
             var b = File.ReadAllBytes(file);
             if (b.Length < 12 || Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || Encoding.ASCII.GetString(b, 8, 4) != "WAVE") return clip;
-            int pos = 12, byteRate = 0, channels = 1, rate = 44100, bits = 16;
+            int pos = 12, byteRate = 0;
             while (pos + 8 <= b.Length)
             {
                 var id = Encoding.ASCII.GetString(b, pos, 4);
                 int size = BitConverter.ToInt32(b, pos + 4);
                 if (id == "fmt " && pos + 24 <= b.Length)
                 {
-                    channels = BitConverter.ToInt16(b, pos + 10);
-                    rate = BitConverter.ToInt32(b, pos + 12);
                     byteRate = BitConverter.ToInt32(b, pos + 16);
-                    bits = BitConverter.ToInt16(b, pos + 22);
                 }
                 else if (id == "data")
                 {
                     if (size < 0 || pos + 8 + size > b.Length) size = b.Length - pos - 8;
                     if (byteRate > 0) clip.m_length = (float)size / byteRate;
-                    clip.m_channels = Math.Max(1, channels);
-                    clip.m_frequency = rate;
-                    int frame = Math.Max(1, channels * Math.Max(1, bits / 8));
-                    clip.m_samples = size / frame;
                     break;
                 }
                 if (size < 0) break;
@@ -215,15 +188,12 @@ namespace UnityEngine
         public static bool HasKey(string key) => s_values.ContainsKey(key);
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => s_values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
         public static float GetFloat(string key, float defaultValue) => s_values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => s_values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) { s_values[key] = value; Save(); }
         public static void SetFloat(string key, float value) { s_values[key] = value; Save(); }
-        public static void SetString(string key, string value) { s_values[key] = value ?? ""; Save(); }
         public static void DeleteKey(string key) { if (s_values.Remove(key)) Save(); }
-        public static void DeleteAll() { s_values.Clear(); Save(); }
 
         /// <summary>Writes <c>key TAB type TAB value</c> lines to Engine.PrefsFile (when set).</summary>
         public static void Save()
@@ -279,8 +249,6 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
     public static class Application
     {
         internal static string s_loadedLevelName = "";
@@ -288,45 +256,19 @@ namespace UnityEngine
         internal static void ResetAll() { s_loadedLevelName = ""; targetFrameRate = -1; }
 
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static string loadedLevelName => s_loadedLevelName;
-        public static bool isLoadingLevel => false;
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string persistentDataPath => AppContext.BaseDirectory;
-        public static string temporaryCachePath => Path.GetTempPath();
-        public static string unityVersion => "3.5.7f6";
-        public static string version => "1.0";
 
         /// <summary>Loads the level at the end of the current frame.</summary>
         public static void LoadLevel(string name) => Engine.RequestLevel(name);
-        public static void LoadLevel(int index)
-        {
-            var n = Engine.SceneName(index);
-            if (n == null) Debug.LogError("Level " + index + " couldn't be loaded"); else LoadLevel(n);
-        }
         public static void OpenURL(string url) => Engine.Events.Add("url " + url);
         public static void Quit() => Engine.Events.Add("quit");
         public static void CaptureScreenshot(string filename) => Engine.Events.Add("screenshot " + filename);
-        public static void CaptureScreenshot(string filename, int superSize) => Engine.Events.Add("screenshot " + filename);
     }
 
     public static class SystemInfo
     {
         public static string graphicsDeviceVersion { get; set; } = "OpenGL ES 2.0";
-        public static string graphicsDeviceName => "Stand-in GPU";
-        public static string deviceModel => "Stand-in device";
-        public static string deviceName => "Stand-in device";
-        public static string deviceUniqueIdentifier => "0000000000000000";
-        public static string operatingSystem => Environment.OSVersion.ToString();
-        public static int systemMemorySize => 1024;
-        public static int graphicsMemorySize => 256;
-        public static int processorCount => Environment.ProcessorCount;
-        public static bool supportsAccelerometer => true;
-        public static bool supportsVibration => true;
     }
 
     public sealed class WWWForm
@@ -334,44 +276,20 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
         public WWWForm() { }
         public void AddField(string fieldName, string value) => m_fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(CultureInfo.InvariantCulture));
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-        public byte[] data
-        {
-            get
-            {
-                var sb = new StringBuilder();
-                foreach (var kv in m_fields)
-                {
-                    if (sb.Length > 0) sb.Append('&');
-                    sb.Append(Uri.EscapeDataString(kv.Key)).Append('=').Append(Uri.EscapeDataString(kv.Value));
-                }
-                return Encoding.UTF8.GetBytes(sb.ToString());
-            }
-        }
     }
 
     /// <summary>Performs the request synchronously when created (short timeout); failures go to <c>error</c>.</summary>
-    public sealed class WWW : IDisposable
+    public sealed class WWW
     {
         public string url { get; }
         public string error { get; private set; }
         public string text { get; private set; } = "";
         public byte[] bytes { get; private set; } = new byte[0];
-        public bool isDone => true;
-        public float progress => 1f;
-        public float uploadProgress => 1f;
 
-        public WWW(string url) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form)
         {
             this.url = url;
             Send(form != null ? new FormUrlEncodedContent(form.m_fields) : null);
-        }
-        public WWW(string url, byte[] postData)
-        {
-            this.url = url;
-            Send(postData != null ? new ByteArrayContent(postData) : null);
         }
 
         void Send(HttpContent content)
@@ -389,9 +307,5 @@ namespace UnityEngine
             }
             catch (Exception e) { error = e.GetBaseException().Message; }
         }
-
-        public void Dispose() { }
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s);
     }
 }
