@@ -58,7 +58,7 @@ public class Moss : MonoBehaviour
 		if (fallingApart)
 			return;
 		
-		Swing swing = FindSwing(other);
+		Swing swing = other.GetComponent<Swing>();
 		if (swing)
 			swing.RemoveMoss(UpDirection, this);
 	}
@@ -72,7 +72,7 @@ public class Moss : MonoBehaviour
 		if (fallingApart)
 			return;
 		
-		Swing swing = FindSwing(other);
+		Swing swing = other.GetComponent<Swing>();
 		if (!swing)
 			return;
 		
@@ -87,22 +87,6 @@ public class Moss : MonoBehaviour
 			swing.inMossRight = Mathf.Max(swing.inMossRight, CONTACT_STEPS);
 		
 		swing.AddMoss(side, this);
-	}
-	
-	/// <summary>
-	/// The collider may sit on a child of the lizard, so the Swing is looked for up the parents.
-	/// </summary>
-	private static Swing FindSwing(Collider other)
-	{
-		Transform t = other.transform;
-		while (t != null)
-		{
-			Swing swing = t.GetComponent<Swing>();
-			if (swing)
-				return swing;
-			t = t.parent;
-		}
-		return null;
 	}
 	
 	/// <summary>

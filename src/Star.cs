@@ -22,27 +22,12 @@ public class Star : MonoBehaviour
 	
 	void OnTriggerEnter(Collider other)
 	{
-		if (pickedUp || !IsLizard(other))
+		if (pickedUp || !other.GetComponent<Swing>())
 			return;
 		
 		pickedUp = true;
 		Objective.StarPickedUp();
 		Destroy(gameObject);
 		AudioManager.Play(AudioManager.SFX.STAR_PICKUP);
-	}
-	
-	/// <summary>
-	/// The lizard's collider may sit on a child of the object that holds Swing.
-	/// </summary>
-	private static bool IsLizard(Collider other)
-	{
-		Transform t = other.transform;
-		while (t != null)
-		{
-			if (t.GetComponent<Swing>())
-				return true;
-			t = t.parent;
-		}
-		return false;
 	}
 }
