@@ -27,11 +27,6 @@ public class BugSpawn : Eatable
 	/// </summary>
 	public override void Pull(Vector3 origin)
 	{
-		Vector3 toOrigin = origin - transform.position;
-		float step = PULL_SPEED * Time.deltaTime;
-		if (toOrigin.magnitude <= step)
-			transform.position = origin;
-		else
-			transform.position = transform.position + toOrigin.normalized * step;
+		transform.position = Vector3.MoveTowards(transform.position, origin, PULL_SPEED * Time.deltaTime);
 	}
 }

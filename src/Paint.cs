@@ -57,11 +57,6 @@ public class Paint : Eatable
 	/// </summary>
 	public override void Pull(Vector3 origin)
 	{
-		Vector3 toOrigin = origin - Transform.position;
-		float step = PULL_SPEED * Time.deltaTime;
-		if (toOrigin.magnitude <= step)
-			Transform.position = origin;
-		else
-			Transform.position = Transform.position + toOrigin.normalized * step;
+		Transform.position = Vector3.MoveTowards(Transform.position, origin, PULL_SPEED * Time.deltaTime);
 	}
 }
