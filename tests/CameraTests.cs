@@ -1,16 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 /// <summary>The start-up overview, the following camera and the touch cursors.</summary>
 public class CameraTests
 {
-    static T Find<T>() where T : Object
-    {
-        return Object.FindObjectOfType(typeof(T)) as T;
-    }
-
     static string At(Vector3 world)
     {
         Vector3 s = Player.ToScreen(world);
@@ -45,7 +41,7 @@ public class CameraTests
         Assert.True(cam.GetComponent<CameraFollow>().StartUp);
         Assert.Equal(800f, cam.orthographicSize, 0);
         Assert.Contains("tap to start", Player.Texts());
-        Assert.True(OnScreen(Find<BugSpawn>().transform.position));
+        Assert.True(OnScreen(Object.FindObjectOfType<BugSpawn>().transform.position));
 
         float before = cam.transform.position.x;
         player.Run("drag 600 320 200 320");
@@ -58,7 +54,7 @@ public class CameraTests
         Assert.False(cam.GetComponent<CameraFollow>().StartUp);
         Assert.DoesNotContain("tap to start", Player.Texts());
         Assert.True(cam.orthographicSize < 300);
-        Assert.True(OnScreen(Find<Swing>().transform.position));
+        Assert.True(OnScreen(Object.FindObjectOfType<Swing>().transform.position));
 
         player.Run("scroll 1");
         player.Run("wait 2");
@@ -73,8 +69,8 @@ public class CameraTests
         Player player = StartLevel(0, 0);
         Camera cam = Camera.main;
         CameraFollow follow = cam.GetComponent<CameraFollow>();
-        Swing lizard = Find<Swing>();
-        AnchorPoint flower = Find<AnchorPoint>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
         Assert.True(OnScreen(lizard.transform.position));
         Assert.True(OnScreen(flower.transform.position));
         Assert.InRange(cam.orthographicSize, 200f, 210f);
@@ -109,7 +105,7 @@ public class CameraTests
         Scenes.BootLevel(0, 0);
         Player player = new Player();
         player.Run("wait 3");
-        BugSpawn bug = Find<BugSpawn>();
+        BugSpawn bug = Object.FindObjectOfType<BugSpawn>();
         bug.transform.position = new Vector3(-790, 130, 0);
         GameObject star = (GameObject)Object.Instantiate(Resources.Load("LevelPieces/Star"), new Vector3(600, 30, 0), Quaternion.identity);
         player.Run("tap 480 320");
@@ -118,7 +114,7 @@ public class CameraTests
         Camera cam = Camera.main;
         Assert.Equal(400f, cam.orthographicSize, 0);
         Assert.True(OnScreen(star.transform.position));
-        Assert.True(OnScreen(Find<AnchorPoint>().transform.position));
+        Assert.True(OnScreen(Object.FindObjectOfType<AnchorPoint>().transform.position));
         Assert.False(OnScreen(bug.transform.position));
     }
 
@@ -129,7 +125,7 @@ public class CameraTests
     public void ViewStaysInsideTheLevelsViewBounds(float xViewMin, float xViewMax, float expectedX)
     {
         StartLevel(0, 0);
-        CameraFollow follow = Find<CameraFollow>();
+        CameraFollow follow = Object.FindObjectOfType<CameraFollow>();
         follow.xViewMin = xViewMin;
         follow.xViewMax = xViewMax;
         Engine.Run(4);
@@ -141,8 +137,8 @@ public class CameraTests
     {
         // 1-9: a blue flower while the lizard is green, and the ground it stands on.
         StartLevel(0, 8);
-        ChamCursor cursor = Find<ChamCursor>();
-        Swing lizard = Find<Swing>();
+        ChamCursor cursor = Object.FindObjectOfType<ChamCursor>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
         AnchorPoint blue = Object.FindObjectsOfType(typeof(AnchorPoint)).Cast<AnchorPoint>().Single(a => a.color == GroundRect.GroundColor.Blue);
         Press(blue.transform.position);
         Assert.Equal(new[] { false, true, false, false }, Shown(cursor));
@@ -155,14 +151,14 @@ public class CameraTests
 
         // 1-11: a fling cannon of the lizard's colour; once inside, a touch aims the launch.
         StartLevel(0, 10);
-        cursor = Find<ChamCursor>();
-        AnchorPoint cannon = Find<AnchorPoint>();
+        cursor = Object.FindObjectOfType<ChamCursor>();
+        AnchorPoint cannon = Object.FindObjectOfType<AnchorPoint>();
         Press(cannon.transform.position);
         Assert.Equal(new[] { true, false, false, false }, Shown(cursor));
         Assert.Equal(cannon.transform.position.x, cursor.TongueObject.transform.position.x);
         Release();
         Engine.Run(1.5f);
-        Press(Find<Swing>().transform.position + new Vector3(-100, -100, 0));
+        Press(Object.FindObjectOfType<Swing>().transform.position + new Vector3(-100, -100, 0));
         Assert.Equal(new[] { false, false, false, true }, Shown(cursor));
         Release();
         Assert.False(cursor.Launch.active);

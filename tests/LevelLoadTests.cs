@@ -3,16 +3,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 /// <summary>Level load: LevelLoader builds the level file's pieces and opens the level.</summary>
 public class LevelLoadTests
 {
-    static T Find<T>() where T : Object
-    {
-        return Object.FindObjectOfType(typeof(T)) as T;
-    }
-
     [Fact]
     public void LevelFileBuildsItsPiecesAndOpensTheLevel()
     {
@@ -24,16 +20,16 @@ public class LevelLoadTests
         Assert.Equal("2-18", GameObject.Find("LevelName").GetComponent<TextSprite>().Text);
         Assert.False(MenuTransition.Covering);
 
-        CameraFollow cam = Find<CameraFollow>();
+        CameraFollow cam = Object.FindObjectOfType<CameraFollow>();
         Assert.Equal(new[] { -800f, 1500f, -500f, 1200f, -800f, 1500f, -500f, 1200f },
             new[] { cam.XMIN, cam.XMAX, cam.YMIN, cam.YMAX, cam.xViewMin, cam.xViewMax, cam.yViewMin, cam.yViewMax });
         Assert.Equal(CameraFollow.Theme.MYSTIC, cam.theme);
         Assert.Equal("Sky Mystic", cam.GetComponentInChildren<LoadSkyMaterial>().renderer.material.name.Replace(" (Instance)", ""));
 
-        WindFunnel funnel = Find<WindFunnel>();
+        WindFunnel funnel = Object.FindObjectOfType<WindFunnel>();
         Assert.Equal(3, funnel.sections);
         Assert.True(funnel.shouldSpawnSteel);
-        TutorialArrow arrow = Find<TutorialArrow>();
+        TutorialArrow arrow = Object.FindObjectOfType<TutorialArrow>();
         Assert.Equal(30f, arrow.distance);
         Assert.Equal(4f, arrow.speed);
 
@@ -44,8 +40,8 @@ public class LevelLoadTests
 
         Assert.Equal("FlowerBlue", eater.name);
         Assert.Equal("WindFunnel", funnel.name);
-        Assert.NotNull(Find<OptionsMenuInGame>());
-        Assert.NotNull(Find<ScoreScreen>());
+        Assert.NotNull(Object.FindObjectOfType<OptionsMenuInGame>());
+        Assert.NotNull(Object.FindObjectOfType<ScoreScreen>());
     }
 
     const string Level =
@@ -81,12 +77,12 @@ public class LevelLoadTests
             Engine.Run(1);
 
             Assert.Empty(Engine.Errors);
-            Assert.Equal(present ? CameraFollow.Theme.MYSTIC : CameraFollow.Theme.TERRARIUM, Find<CameraFollow>().theme);
-            Assert.Equal(present ? 0.5f : 0.4f, Find<Parralax>().parralaxModifier);
-            Assert.Equal(present ? new Vector3(0, 200, 0) : new Vector3(0, 150, 0), Find<SwingBall>().anchorOffset);
+            Assert.Equal(present ? CameraFollow.Theme.MYSTIC : CameraFollow.Theme.TERRARIUM, Object.FindObjectOfType<CameraFollow>().theme);
+            Assert.Equal(present ? 0.5f : 0.4f, Object.FindObjectOfType<Parralax>().parralaxModifier);
+            Assert.Equal(present ? new Vector3(0, 200, 0) : new Vector3(0, 150, 0), Object.FindObjectOfType<SwingBall>().anchorOffset);
             TextSprite hello = Object.FindObjectsOfType(typeof(TextSprite)).Cast<TextSprite>().Single(t => t.Text == "Hello");
             Assert.Equal(present ? 2f : 1f, hello.Scale);
-            AnchorPoint flower = Find<AnchorPoint>();
+            AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
             Assert.Equal(present, flower.FleshEating);
             Assert.Equal(present ? 150f : 160f, flower.distance);
             Assert.Equal(present, flower.LookingRight);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -47,13 +48,6 @@ public class LizardTests
     }
 
     static string Anim(Swing lizard) => lizard.Sprite.animations[lizard.Sprite.CurAnimIndex].name;
-
-    static bool StepUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
-            Engine.Step();
-        return done();
-    }
 
     static bool Heard(string clip)
     {

@@ -3,26 +3,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 /// <summary>The main menu, options, credits and level select, played from the boot.</summary>
 public class MenuTests
 {
-    static T Find<T>() where T : Object
-    {
-        return (T)Object.FindObjectOfType(typeof(T));
-    }
-
-    /// <summary>Taps the middle of a button at its place on screen, which must be on the screen.</summary>
-    static void Tap(Component button)
-    {
-        Vector3 p = Player.ToScreen(button.transform.position);
-        Assert.InRange(p.x, 0, Screen.width);
-        Assert.InRange(p.y, 0, Screen.height);
-        new Player().Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y));
-        Engine.Run(1.5f);
-    }
-
     /// <summary>Boots, lets the intro end, taps past the title and waits for the main menu.</summary>
     static void ToMainMenu(string prefsFile = null)
     {
@@ -43,9 +29,9 @@ public class MenuTests
     {
         Scenes.Boot();
         Engine.Run(1.5f);
-        float a = Find<AlphaPulse>().Alpha;
+        float a = Object.FindObjectOfType<AlphaPulse>().Alpha;
         Engine.Run(0.4f);
-        Assert.NotEqual(a, Find<AlphaPulse>().Alpha);
+        Assert.NotEqual(a, Object.FindObjectOfType<AlphaPulse>().Alpha);
         Assert.Equal(new[] { "TITLE" }, Player.Menus());
         Assert.Equal(new[] { "tap to start" }, Player.Texts());
         Assert.True(MusicPlaying());
@@ -65,9 +51,9 @@ public class MenuTests
         try
         {
             ToMainMenu(prefs);
-            Tap(Find<OptionsButton>());
-            Tap(Find<MusicButton>());
-            Tap(Find<SFXButton>());
+            Tap(Object.FindObjectOfType<OptionsButton>());
+            Tap(Object.FindObjectOfType<MusicButton>());
+            Tap(Object.FindObjectOfType<SFXButton>());
             Assert.False(MusicPlaying());
             Assert.Equal(0, PlayerPrefs.GetInt("Music"));
             Assert.Equal(0, PlayerPrefs.GetInt("SFX"));
@@ -76,15 +62,15 @@ public class MenuTests
             AudioManager.Play(AudioManager.SFX.STAR_PICKUP);
             Assert.Empty(Engine.Events);
 
-            Tap(Find<BackButtonOptions>());
+            Tap(Object.FindObjectOfType<BackButtonOptions>());
             Assert.Equal(new[] { "MAIN_MENU" }, Player.Menus());
 
             // The next run reads both settings back.
             ToMainMenu(prefs);
             Assert.False(MusicPlaying());
-            Tap(Find<OptionsButton>());
+            Tap(Object.FindObjectOfType<OptionsButton>());
             Assert.Equal(new[] { "Music off", "Sound off", "Back" }, Player.Texts());
-            Tap(Find<MusicButton>());
+            Tap(Object.FindObjectOfType<MusicButton>());
             Assert.True(MusicPlaying());
         }
         finally
@@ -98,11 +84,11 @@ public class MenuTests
     public void CreditsOpensAndBackReturns()
     {
         ToMainMenu();
-        Tap(Find<CreditsButton>());
+        Tap(Object.FindObjectOfType<CreditsButton>());
         Assert.Equal(new[] { "CREDITS_MENU" }, Player.Menus());
         Assert.Contains("Thanks for playing!", Player.Texts());
 
-        Tap(Find<BackButtonOptions>());
+        Tap(Object.FindObjectOfType<BackButtonOptions>());
         Assert.Equal(new[] { "MAIN_MENU" }, Player.Menus());
         Assert.Equal(new[] { "Start", "Options", "Credits" }, Player.Texts());
     }
@@ -116,7 +102,7 @@ public class MenuTests
     public void LevelSelectSwipesToThemeAndLoadsLevel()
     {
         ToMainMenu();
-        Tap(Find<StartButton>());
+        Tap(Object.FindObjectOfType<StartButton>());
         Assert.Equal("Terrarium", Player.Texts()[0]);
         Assert.Equal("1", Player.Texts().Last());
 
@@ -137,8 +123,8 @@ public class MenuTests
     {
         Scenes.BootLevel(0, 20);
         Engine.Run(3);
-        Tap(Find<MenuButton>());
-        Tap(Find<SkipButton>());
+        Tap(Object.FindObjectOfType<MenuButton>());
+        Tap(Object.FindObjectOfType<SkipButton>());
         Engine.Run(1.5f);
 
         Assert.Equal("mainmenu", Application.loadedLevelName);
@@ -153,7 +139,7 @@ public class MenuTests
     {
         ToMainMenu();
         LevelMenu.startingOffset = -1200 * theme;
-        Tap(Find<StartButton>());
+        Tap(Object.FindObjectOfType<StartButton>());
         new Player().Run(swipe);
         Engine.Run(1);
 
@@ -165,7 +151,7 @@ public class MenuTests
     public void DragOverLevelButtonDoesNotPressIt()
     {
         ToMainMenu();
-        Tap(Find<StartButton>());
+        Tap(Object.FindObjectOfType<StartButton>());
         Vector3 p = Player.ToScreen(Level(0, 3).transform.position);
         Player player = new Player();
         player.Run(string.Format(CultureInfo.InvariantCulture, "press {0} {1}", p.x, p.y));

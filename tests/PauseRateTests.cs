@@ -3,33 +3,13 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 /// <summary>The in-game pause menu and the rating prompt, played from the start.</summary>
 public class PauseRateTests
 {
     const string V = "1.23";
-
-    static T Find<T>() where T : Object
-    {
-        return (T)Object.FindObjectOfType(typeof(T));
-    }
-
-    static Vector3 OnScreen(Component c)
-    {
-        Vector3 p = Player.ToScreen(c.transform.position);
-        Assert.InRange(p.x, 0, Screen.width);
-        Assert.InRange(p.y, 0, Screen.height);
-        return p;
-    }
-
-    /// <summary>Taps the middle of something at its place on screen, which must be on the screen.</summary>
-    static void Tap(Component c, float wait = 1.5f)
-    {
-        Vector3 p = OnScreen(c);
-        new Player().Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y));
-        Engine.Run(wait);
-    }
 
     /// <summary>Boots level 1-1 and taps past its overview: the camera is back on the lizard.</summary>
     static void StartLevel()
@@ -49,11 +29,11 @@ public class PauseRateTests
     public void PauseFreezesLizardAndMusicAndContinueGivesThemBack()
     {
         StartLevel();
-        Tap(Find<AnchorPoint>(), 1.2f);
-        Swing lizard = Find<Swing>();
+        Tap(Object.FindObjectOfType<AnchorPoint>(), 1.2f);
+        Swing lizard = Object.FindObjectOfType<Swing>();
         Assert.Equal(Swing.State.SWING, lizard.GetState);
 
-        Tap(Find<MenuButton>());
+        Tap(Object.FindObjectOfType<MenuButton>());
         Assert.True(OptionsMenuInGame.Paused);
         Assert.Equal(Vector3.zero, lizard.rigidbody.velocity);
         Vector3 held = lizard.transform.position;
@@ -61,7 +41,7 @@ public class PauseRateTests
         Assert.Equal(held, lizard.transform.position);
         Assert.True(Music().volume <= 0);
 
-        Tap(Find<ContinueButton>());
+        Tap(Object.FindObjectOfType<ContinueButton>());
         Assert.False(OptionsMenuInGame.Paused);
         Assert.Equal(1f, Music().volume);
         Assert.Equal(Swing.State.SWING, lizard.GetState);
@@ -77,8 +57,8 @@ public class PauseRateTests
     {
         StartLevel();
         Assert.True(Camera.main.orthographicSize < 250);
-        Tap(Find<MenuButton>());
-        HudElement[] buttons = Find<OptionsMenuInGame>().GetComponentsInChildren<HudElement>();
+        Tap(Object.FindObjectOfType<MenuButton>());
+        HudElement[] buttons = Object.FindObjectOfType<OptionsMenuInGame>().GetComponentsInChildren<HudElement>();
         Assert.Equal(4, buttons.Length);
         foreach (HudElement e in buttons)
             OnScreen(e);
@@ -114,8 +94,8 @@ public class PauseRateTests
         {
             Scenes.BootLevel(0, 0, prefs);
             Engine.Run(3);
-            Tap(Find<MenuButton>());
-            Tap(Find<QuitButton>());
+            Tap(Object.FindObjectOfType<MenuButton>());
+            Tap(Object.FindObjectOfType<QuitButton>());
             Engine.Run(1);
             Assert.Contains("RATE_SCREEN", Player.Menus());
 
@@ -181,6 +161,6 @@ public class PauseRateTests
         Engine.Step();
 
         Assert.Equal(shows, RateOurGame.ShowingRateScreen);
-        Assert.Equal(shows, Find<RateButton>() != null);
+        Assert.Equal(shows, Object.FindObjectOfType<RateButton>() != null);
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -30,18 +31,6 @@ public class SpecialPiecesTests
         return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, s.x, s.y);
     }
 
-    static bool StepUntil(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
-            Engine.Step();
-        return done();
-    }
-
-    static T Find<T>() where T : Object
-    {
-        return Object.FindObjectOfType(typeof(T)) as T;
-    }
-
     static IEnumerable<T> All<T>() where T : Object
     {
         return Object.FindObjectsOfType(typeof(T)).Cast<T>();
@@ -61,8 +50,8 @@ public class SpecialPiecesTests
     public void Job10_FlingCannonHidesTheLizardShowsTheAimAndLaunchesIt()
     {
         Player player = StartLevel(11);
-        Swing lizard = Find<Swing>();
-        AnchorPoint cannon = Find<AnchorPoint>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        AnchorPoint cannon = Object.FindObjectOfType<AnchorPoint>();
         Vector3 mouth = cannon.transform.position;
         player.Run(At("tap", mouth));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.AWAIT_LAUNCH, 2f));
@@ -103,8 +92,8 @@ public class SpecialPiecesTests
     public void Job11_WindFunnelLiftsTheLizardToHoverOnTopWhereTheTongueShoots()
     {
         Player player = StartLevel(8);
-        Swing lizard = Find<Swing>();
-        WindFunnel funnel = Find<WindFunnel>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        WindFunnel funnel = Object.FindObjectOfType<WindFunnel>();
         player.Run(At("tap", new Vector3(funnel.transform.position.x, 0, 0)));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.FUNNEL, 3f));
         float entered = lizard.transform.position.y;
@@ -125,8 +114,8 @@ public class SpecialPiecesTests
     public void Job20_TutorialLevelArrowBobsTextsFadeAndTheTriggerTextAppears()
     {
         Player player = StartLevel(1);
-        Swing lizard = Find<Swing>();
-        EnableOnTrigger trigger = Find<EnableOnTrigger>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        EnableOnTrigger trigger = Object.FindObjectOfType<EnableOnTrigger>();
         TextSprite bugText = trigger.GetComponent<TextSprite>();
         Renderer[] glyphs = trigger.GetComponentsInChildren<Renderer>();
         Assert.Equal("Eat the bug!".Count(c => c != ' '), trigger.GetComponentsInChildren<FontRect>().Length);
@@ -138,12 +127,12 @@ public class SpecialPiecesTests
         Engine.Run(4f);
         Assert.All(fading, f => Assert.False(f.GetComponent<TextSprite>().Visible));
 
-        Vector3 arrow = Find<TutorialArrow>().transform.position;
-        AnchorPoint flower = Find<AnchorPoint>();
+        Vector3 arrow = Object.FindObjectOfType<TutorialArrow>().transform.position;
+        AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
         player.Run(At("tap", flower.transform.position));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.SWING, 1f));
         Assert.True(StepUntil(() => lizard.transform.position.x > flower.transform.position.x + 150f && lizard.rigidbody.velocity.y < 100f, 3f));
-        Assert.NotEqual(arrow, Find<TutorialArrow>().transform.position);
+        Assert.NotEqual(arrow, Object.FindObjectOfType<TutorialArrow>().transform.position);
 
         player.Run("tap 480 320");
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.STATIONARY, 4f));
@@ -155,8 +144,8 @@ public class SpecialPiecesTests
     public void LotusSpinsWithTheSwingAndSpeedsItUp()
     {
         Player player = StartLevel(10);
-        Swing lizard = Find<Swing>();
-        AnchorPoint lotus = Find<AnchorPoint>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        AnchorPoint lotus = Object.FindObjectOfType<AnchorPoint>();
         RopeSim rope = lizard.GetComponent<RopeSim>();
         player.Run(At("tap", lotus.transform.position));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.SWING, 1f));
@@ -186,9 +175,9 @@ public class SpecialPiecesTests
     public void DriftingFlowersCarryTheLizardAndDropIt(int level, bool rises)
     {
         Player player = StartLevel(level);
-        Swing lizard = Find<Swing>();
-        AnchorPoint flower = Find<AnchorPoint>();
-        CameraFollow cam = Find<CameraFollow>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
+        CameraFollow cam = Object.FindObjectOfType<CameraFollow>();
         player.Run(At("tap", flower.transform.position));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.SWING, 1f));
         Engine.Run(5f);
@@ -217,7 +206,7 @@ public class SpecialPiecesTests
     public void FleshEaterGrabsItsColourPullsItInAndEatsIt()
     {
         Player player = StartLevel(9);
-        Swing lizard = Find<Swing>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
         Vector3 start = lizard.transform.position;
         AnchorPoint eater = Flower(true);
         Sprite ring = Ring(eater);
@@ -234,18 +223,18 @@ public class SpecialPiecesTests
         Assert.True(ring.width < width * 0.5f);
         Assert.True(ring.color.g < colour.g - 0.4f && ring.color.r == 1f);
 
-        Assert.True(StepUntil(() => Find<Swing>() != lizard && Find<Swing>() != null, 4f));
-        Assert.Equal(start, Find<Swing>().transform.position);
+        Assert.True(StepUntil(() => Object.FindObjectOfType<Swing>() != lizard && Object.FindObjectOfType<Swing>() != null, 4f));
+        Assert.Equal(start, Object.FindObjectOfType<Swing>().transform.position);
     }
 
     [Fact]
     public void FleshEaterOfAnotherColourDimsItsRingAndLeavesTheLizard()
     {
         Player player = StartLevel(9);
-        Swing lizard = Find<Swing>();
+        Swing lizard = Object.FindObjectOfType<Swing>();
         Chameleon cham = lizard.GetComponent<Chameleon>();
         AnchorPoint eater = Flower(true);
-        player.Run(At("tap", Find<Paint>().transform.position));
+        player.Run(At("tap", Object.FindObjectOfType<Paint>().transform.position));
         Assert.True(StepUntil(() => cham.currentColor == GroundRect.GroundColor.Blue, 3f));
         Assert.Equal(0.35f, Ring(eater).color.a, 3);
 
@@ -261,7 +250,7 @@ public class SpecialPiecesTests
     public void WindFunnelBuildsItsPartsAndStalksReachTheGround()
     {
         StartLevel(8);
-        WindFunnel funnel = Find<WindFunnel>();
+        WindFunnel funnel = Object.FindObjectOfType<WindFunnel>();
         Vector3 centre = funnel.transform.position;
         List<Transform> parts = funnel.transform.Cast<Transform>().ToList();
         float[] sections = parts.Where(t => t.name.StartsWith("Section")).Select(t => Mathf.Round(t.position.y - centre.y)).OrderBy(y => y).ToArray();
@@ -273,7 +262,7 @@ public class SpecialPiecesTests
         Assert.NotNull(bottom.GetComponentsInChildren<Sprite>().FirstOrDefault(s => s.name.StartsWith("Steel")));
 
         // The flower's stalk starts at the flower and its far end lies in a ground block.
-        Vector3 flower = Find<AnchorPoint>().transform.position;
+        Vector3 flower = Object.FindObjectOfType<AnchorPoint>().transform.position;
         Sprite stalk = All<Sprite>().Single(s => s.name.StartsWith("Steel") && s.transform.parent == null);
         Vector3 near = stalk.transform.position + stalk.transform.right * (stalk.offset.x + stalk.width / 2);
         Vector3 far = stalk.transform.position + stalk.transform.right * (stalk.offset.x - stalk.width / 2);
@@ -290,7 +279,7 @@ public class SpecialPiecesTests
     public void EnableOnTriggerWithIgnoreOnceActsOnTheSecondEntry()
     {
         StartLevel(1);
-        EnableOnTrigger trigger = Find<EnableOnTrigger>();
+        EnableOnTrigger trigger = Object.FindObjectOfType<EnableOnTrigger>();
         trigger.ignoreOnce = true;
         Renderer[] glyphs = trigger.GetComponentsInChildren<Renderer>();
         Vector3 inside = trigger.collider.bounds.center, outside = inside + Vector3.up * 1000f;
@@ -314,8 +303,8 @@ public class SpecialPiecesTests
     {
         // Level 21 starts with a sign that fades.
         Scenes.BootLevel(0, 20);
-        Assert.True(StepUntil(() => Find<FadeSprite>() != null, 1f));
-        FadeSprite fader = Find<FadeSprite>();
+        Assert.True(StepUntil(() => Object.FindObjectOfType<FadeSprite>() != null, 1f));
+        FadeSprite fader = Object.FindObjectOfType<FadeSprite>();
         Sprite sign = fader.GetComponent<Sprite>();
         float time = fader.time, shown = Time.time;
         Assert.True(StepUntil(() => sign.color.a < 1f, time + 1f));
@@ -330,7 +319,7 @@ public class SpecialPiecesTests
     public void TutorialArrowBobsAlongItsUpAndBushesFoldScaleIntoSize()
     {
         StartLevel(1);
-        TutorialArrow arrow = Find<TutorialArrow>();
+        TutorialArrow arrow = Object.FindObjectOfType<TutorialArrow>();
         List<Vector3> seen = new List<Vector3>();
         for (int i = 0; i < 90; i++)
         {
@@ -357,8 +346,8 @@ public class SpecialPiecesTests
     public void SwingBallSwingsAboutItsPivot()
     {
         Scenes.BootLevel(0, 3);
-        Assert.True(StepUntil(() => Find<SwingBall>() != null, 1f));
-        SwingBall ball = Find<SwingBall>();
+        Assert.True(StepUntil(() => Object.FindObjectOfType<SwingBall>() != null, 1f));
+        SwingBall ball = Object.FindObjectOfType<SwingBall>();
         float length = ball.anchorOffset.magnitude;
         Vector3 pivot = ball.transform.position - MathUtils.RotateZ(Vector3.down, ball.Angle) * length;
         List<float> angles = new List<float>();
@@ -378,9 +367,9 @@ public class SpecialPiecesTests
     public void ParallaxLayersFollowTheCameraByTheirModifier()
     {
         Scenes.BootLevel(1, 0);
-        Assert.True(StepUntil(() => Find<Parralax>() != null && Camera.main != null, 1f));
+        Assert.True(StepUntil(() => Object.FindObjectOfType<Parralax>() != null && Camera.main != null, 1f));
         Engine.Run(1f);
-        Parralax layer = Find<Parralax>();
+        Parralax layer = Object.FindObjectOfType<Parralax>();
         Assert.Equal(0.7f, layer.parralaxModifier);
         Vector3 layerFrom = layer.transform.position, camFrom = Camera.main.transform.position;
         new Player().Run("tap 480 320");
