@@ -24,14 +24,26 @@ public static class Objective
 
     static bool hdVersion = false;
 
-    static float levelStartTime = float.NaN;
-    static int levelTheme = -1, levelIndex = -1;
-    static Object levelLoader = null;
-
     static int stars = 0;
     static bool stored = false;
     static float storedTime = 0;
     static bool newHighscore = false;
+
+    /// <summary>
+    /// The counts start over each time a level, or the same level again, has finished loading.
+    /// </summary>
+    static Objective()
+    {
+        LevelLoader.loadFinished += StartLevel;
+    }
+
+    static void StartLevel()
+    {
+        stars = 0;
+        stored = false;
+        storedTime = 0;
+        newHighscore = false;
+    }
 
     /// <summary>
     /// The HD edition has its own achievement ids. This build is the standard edition.
@@ -48,7 +60,6 @@ public static class Objective
     {
         get
         {
-            SyncLevel();
             return newHighscore;
         }
     }
@@ -58,14 +69,12 @@ public static class Objective
     /// </summary>
     public static void StarPickedUp()
     {
-        SyncLevel();
         if (!stored)
             stars++;
     }
 
     public static int GetCurrentStars()
     {
-        SyncLevel();
         return Mathf.Min(stars, MAX_STARS);
     }
 
@@ -74,7 +83,6 @@ public static class Objective
     /// </summary>
     public static float GetCurrentTime()
     {
-        SyncLevel();
         if (stored)
             return storedTime;
         return Mathf.Max(0, Time.time - LevelLoader.startTime);
@@ -86,7 +94,6 @@ public static class Objective
     /// </summary>
     public static void StoreLevelResult()
     {
-        SyncLevel();
         if (stored)
             return;
 
@@ -99,10 +106,6 @@ public static class Objective
         newHighscore = !PlayerPrefs.HasKey(key) || score > PlayerPrefs.GetInt(key);
         if (newHighscore)
             PlayerPrefs.SetInt(key, score);
-
-        string starKey = "Stars" + LevelName();
-        if (!PlayerPrefs.HasKey(starKey) || GetCurrentStars() > PlayerPrefs.GetInt(starKey))
-            PlayerPrefs.SetInt(starKey, GetCurrentStars());
     }
 
     /// <summary>
@@ -200,32 +203,5 @@ public static class Objective
         }
         int level = Mathf.Clamp(LevelLoader.currentLevel, 0, theme.Length - 1);
         return theme[level];
-    }
-
-    /// <summary>
-    /// Starts the counts over when another level, or the same level again, has started since the
-    /// last call: the loader's start time or level changed, or another loader runs (a new scene).
-    /// </summary>
-    static void SyncLevel()
-    {
-        Object loader = Object.FindObjectOfType(typeof(LevelLoader));
-
-        bool restarted = LevelLoader.startTime != levelStartTime
-            || LevelLoader.currentTheme != levelTheme
-            || LevelLoader.currentLevel != levelIndex
-            || !ReferenceEquals(loader, levelLoader);
-
-        if (!restarted)
-            return;
-
-        levelLoader = loader;
-        levelStartTime = LevelLoader.startTime;
-        levelTheme = LevelLoader.currentTheme;
-        levelIndex = LevelLoader.currentLevel;
-
-        stars = 0;
-        stored = false;
-        storedTime = 0;
-        newHighscore = false;
     }
 }
