@@ -182,12 +182,6 @@ public class HudManager : MonoBehaviour
     static void Prune()
     {
         menus.RemoveAll(m => m == null);
-
-        if (activeMenu == null)
-        {
-            activeMenu = null;
-            activeMenuType = GameMenus.NONE;
-        }
     }
 
     void Awake()
@@ -199,10 +193,5 @@ public class HudManager : MonoBehaviour
         }
         instance = this;
         DontDestroyOnLoad(gameObject);
-    }
-
-    void Update()
-    {
-        Prune();
     }
 }
