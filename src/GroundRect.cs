@@ -20,12 +20,6 @@ public class GroundRect : MonoBehaviour
 	
 	public GroundColor color = GroundColor.Green;
 	
-	/// <summary>
-	/// How often the lizard has pushed off this block, and the time it last did.
-	/// </summary>
-	public int departures = 0;
-	public float lastDeparture = -1f;
-	
 	private Transform mTransform;
 	
 	void Awake()
@@ -48,11 +42,10 @@ public class GroundRect : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Called when the lizard leaves the block by tongue or by being grabbed.
+	/// Called when the lizard leaves the block by tongue or by being grabbed. A block, unlike a
+	/// flower, has nothing to lock or regrow then.
 	/// </summary>
 	public void Departed()
 	{
-		departures++;
-		lastDeparture = Time.time;
 	}
 }

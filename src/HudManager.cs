@@ -183,15 +183,4 @@ public class HudManager : MonoBehaviour
     {
         menus.RemoveAll(m => m == null);
     }
-
-    void Awake()
-    {
-        if (instance != null && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 }

@@ -27,7 +27,7 @@ public class MenuTransition : MonoBehaviour
     /// <summary>
     /// Seconds to cover or uncover the screen.
     /// </summary>
-    public float duration = 0.5f;
+    const float DURATION = 0.5f;
 
     static MenuTransition instance = null;
 
@@ -39,6 +39,7 @@ public class MenuTransition : MonoBehaviour
             {
                 GameObject go = new GameObject("MenuTransition");
                 instance = go.AddComponent<MenuTransition>();
+                DontDestroyOnLoad(go);
             }
             return instance;
         }
@@ -65,26 +66,8 @@ public class MenuTransition : MonoBehaviour
 
     GameObject cover;
 
-    public State CurrentState
-    {
-        get { return state; }
-    }
-
-    public float Amount
-    {
-        get { return amount; }
-    }
-
     void Awake()
     {
-        if (instance != null && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        instance = this;
-        DontDestroyOnLoad(gameObject);
-
         cover = new GameObject("Cover");
         cover.transform.parent = transform;
     }
@@ -136,7 +119,7 @@ public class MenuTransition : MonoBehaviour
 
     void Update()
     {
-        float step = duration > 0 ? Time.deltaTime / duration : 1;
+        float step = Time.deltaTime / DURATION;
 
         if (state == State.CLOSING)
         {

@@ -83,14 +83,6 @@ public class TextSprite : MonoBehaviour
     }
 
     /// <summary>
-    /// Colour given by SetColor (white until then).
-    /// </summary>
-    public Color TextColor
-    {
-        get { return color; }
-    }
-
-    /// <summary>
     /// True when the text has glyphs on screen: built, not hidden by SetActive, not faded out by
     /// SetColor, its object and all its parents active, and a glyph renderer enabled (a trigger
     /// switches the renderers themselves).
@@ -115,6 +107,27 @@ public class TextSprite : MonoBehaviour
             }
             return false;
         }
+    }
+
+    /// <summary>
+    /// A centred text from the "Prefabs/HUD/TextSprite" prefab, put at localPosition under parent
+    /// (with none, at the root) on the parent's layer. Set Text, then Init builds it.
+    /// </summary>
+    public static TextSprite Make(Transform parent, Vector3 localPosition)
+    {
+        GameObject go = (GameObject)Instantiate(Resources.Load("Prefabs/HUD/TextSprite"));
+        if (parent != null)
+        {
+            go.layer = parent.gameObject.layer;
+            go.transform.parent = parent;
+        }
+        go.transform.localPosition = localPosition;
+        go.transform.localRotation = Quaternion.identity;
+        go.transform.localScale = Vector3.one;
+
+        TextSprite sprite = go.GetComponent<TextSprite>();
+        sprite.Center = true;
+        return sprite;
     }
 
     void Start()

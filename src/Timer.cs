@@ -32,24 +32,6 @@ public class Timer
         remaining = interval;
     }
 
-    public bool Running
-    {
-        get { return running; }
-    }
-
-    /// <summary>
-    /// Seconds until the next call.
-    /// </summary>
-    public float Remaining
-    {
-        get { return remaining; }
-    }
-
-    public void Stop()
-    {
-        running = false;
-    }
-
     float RandomTime()
     {
         return Random.Range(minTime, maxTime);

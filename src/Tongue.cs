@@ -34,11 +34,6 @@ public class Tongue : RenderableLine
 		get { return isRetracted; }
 	}
 	
-	public bool Stuck
-	{
-		get { return stuck; }
-	}
-	
 	public override void Show()
 	{
 		base.Show();

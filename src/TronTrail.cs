@@ -28,14 +28,6 @@ public class TronTrail : MonoBehaviour
 	private Mesh mesh;
 	private Transform mTransform;
 	
-	/// <summary>
-	/// The recorded positions in world space, oldest first.
-	/// </summary>
-	public List<Vector3> Points
-	{
-		get { return points; }
-	}
-	
 	void Awake()
 	{
 		mTransform = transform;
