@@ -80,7 +80,7 @@ public static class Scenes
         menu.TWButton = Art("TWButton", new Vector3(-430, -290, 10), 80, 80, false);
         menu.FollowUs = Art("FollowUs", new Vector3(-475, -220, 10), 200, 50, false);
         menu.Privolix = Art("Privolix", new Vector3(500, -300, 10), 160, 60, false);
-        GameObject giftiz = Spawn("Prefabs/HUD/GiftizButton", "GiftizButton", typeof(PackedSprite), typeof(MeshRenderer), typeof(GiftizButton));
+        GameObject giftiz = Spawn("Prefabs/HUD/GiftizButton", "GiftizButton");
         giftiz.transform.position = new Vector3(520, 300, 10);
         giftiz.SetActiveRecursively(false);
         menu.giftizButton = giftiz;
@@ -119,30 +119,26 @@ public static class Scenes
             new GameObject("Performance").AddComponent<Performance>();
     }
 
-    /// <summary>An instance of the prefab renamed, or (without the prefab) a new object with those components.</summary>
-    static GameObject Spawn(string prefab, string name, params Type[] components)
+    /// <summary>An instance of the prefab, renamed.</summary>
+    static GameObject Spawn(string prefab, string name)
     {
-        Object template = Resources.Load(prefab);
-        GameObject go = template ? (GameObject)Object.Instantiate(template) : new GameObject(name, components);
+        GameObject go = (GameObject)Object.Instantiate(Resources.Load(prefab));
         go.name = name;
         return go;
     }
 
     static GameObject Text(string name, string text, Vector3 position)
     {
-        GameObject go = Spawn("Prefabs/HUD/TextSprite", name, typeof(TextSprite));
-        go.transform.position = position;
-        TextSprite sprite = go.GetComponent<TextSprite>();
+        TextSprite sprite = TextSprite.Make(null, position);
+        sprite.name = name;
         sprite.Text = text;
-        sprite.Center = true;
-        sprite.fontType = TextSprite.FontType.MENU;
         sprite.Init();
-        return go;
+        return sprite.gameObject;
     }
 
     static GameObject Button(string name, Type type)
     {
-        GameObject go = Spawn("Prefabs/HUD/GreenButton", name, typeof(Sprite));
+        GameObject go = Spawn("Prefabs/HUD/GreenButton", name);
         go.AddComponent(type);
         return go;
     }

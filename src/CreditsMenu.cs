@@ -56,22 +56,12 @@ public class CreditsMenu : Menu
 
     GameObject MakeLine(string line, Vector3 position)
     {
-        Object textPrefab = Resources.Load("Prefabs/HUD/TextSprite");
-        GameObject textObject = textPrefab != null ? Instantiate(textPrefab) as GameObject : new GameObject("TextSprite", typeof(TextSprite));
-
-        textObject.layer = gameObject.layer;
-        textObject.transform.parent = transform;
-        textObject.transform.localPosition = position;
-        textObject.transform.localScale = Vector3.one;
-
-        TextSprite lineText = textObject.GetComponent<TextSprite>();
+        TextSprite lineText = TextSprite.Make(transform, position);
         lineText.Text = line;
-        lineText.Center = true;
-        lineText.fontType = TextSprite.FontType.MENU;
         lineText.Scale = 0.75f;
         lineText.Init();
 
-        textObject.SetActiveRecursively(false);
-        return textObject;
+        lineText.gameObject.SetActiveRecursively(false);
+        return lineText.gameObject;
     }
 }

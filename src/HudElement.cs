@@ -57,21 +57,9 @@ public class HudElement : MonoBehaviour
     public void InitializeText()
     {
         if (label == null)
-        {
-            Object prefab = Resources.Load("Prefabs/HUD/TextSprite");
-            GameObject labelObject = prefab != null ? Instantiate(prefab) as GameObject : new GameObject("TextSprite", typeof(TextSprite));
-
-            label = labelObject.GetComponent<TextSprite>();
-            labelObject.layer = gameObject.layer;
-            labelObject.transform.parent = transform;
-            labelObject.transform.localPosition = new Vector3(0, 0, -1);
-            labelObject.transform.localRotation = Quaternion.identity;
-            labelObject.transform.localScale = Vector3.one;
-        }
+            label = TextSprite.Make(transform, new Vector3(0, 0, -1));
 
         label.Text = text;
-        label.Center = true;
-        label.fontType = TextSprite.FontType.MENU;
         label.Init();
     }
 
@@ -136,7 +124,7 @@ public class HudElement : MonoBehaviour
             MouseReleased();
     }
 
-    bool Usable()
+    protected virtual bool Usable()
     {
         if (!gameObject.active || !enabled)
             return false;

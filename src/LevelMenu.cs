@@ -124,21 +124,11 @@ public class LevelMenu : Menu
 
     GameObject MakeTitle(int theme)
     {
-        Object prefab = Resources.Load("Prefabs/HUD/TextSprite");
-        GameObject titleObject = prefab != null ? Instantiate(prefab) as GameObject : new GameObject("TextSprite", typeof(TextSprite));
-
-        titleObject.layer = gameObject.layer;
-        titleObject.transform.parent = transform;
-        titleObject.transform.localPosition = new Vector3(ScreenWidth * theme, 300, -50);
-        titleObject.transform.localScale = Vector3.one;
-
-        TextSprite title = titleObject.GetComponent<TextSprite>();
+        TextSprite title = TextSprite.Make(transform, new Vector3(ScreenWidth * theme, 300, -50));
         title.Text = themeNames[theme];
-        title.Center = true;
-        title.fontType = TextSprite.FontType.MENU;
         title.Init();
 
-        titleObject.SetActiveRecursively(false);
-        return titleObject;
+        title.gameObject.SetActiveRecursively(false);
+        return title.gameObject;
     }
 }
