@@ -11,17 +11,6 @@ public class BugSpawn : Eatable
 	/// </summary>
 	public const float PULL_SPEED = 750f;
 	
-	public const string TAG = "Bug";
-	
-	/// <summary>
-	/// The collider must sit on this object: a tongue hit fetches the Eatable from the collider's own
-	/// object.
-	/// </summary>
-	void Awake()
-	{
-		gameObject.tag = TAG;
-	}
-	
 	/// <summary>
 	/// Moves the bug straight towards origin by PULL_SPEED per second, without passing it.
 	/// </summary>

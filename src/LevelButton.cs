@@ -27,18 +27,8 @@ public class LevelButton : HudElement
         LevelMenu.startingOffset = -1200 * theme;
         Menu.pageOffset = theme;
 
-        // A loader made in the menu scene would start loading the level right there, so without
-        // one in the scene the choice goes straight into the loader's current theme and level.
-        LevelLoader loader = FindObjectOfType(typeof(LevelLoader)) as LevelLoader;
-        if (loader != null)
-        {
-            loader.SetLevels(theme, level);
-        }
-        else
-        {
-            LevelLoader.currentTheme = theme;
-            LevelLoader.currentLevel = level;
-        }
+        LevelLoader.currentTheme = theme;
+        LevelLoader.currentLevel = level;
 
         MenuTransition.Instance.CloseAndLoad("game");
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// In-game button (top left) that opens the pause menu. Ignored while a menu is up.
+/// In-game button (top left) that opens the pause menu.
 /// </summary>
 public class MenuButton : ScreenButton
 {
@@ -13,9 +13,6 @@ public class MenuButton : ScreenButton
 
     public override void MouseReleased()
     {
-        if (HudManager.MenuActive || OptionsMenuInGame.Paused)
-            return;
-
         base.MouseReleased();
 
         HudManager.SetActiveMenu(HudManager.GameMenus.OPTIONS_MENU_IN_GAME, typeof(OptionsMenuInGame), 1);

@@ -17,7 +17,7 @@ public class RateButton : HudElement
 
     protected override void Start()
     {
-        Transform root = Root();
+        Transform root = transform.root;
         Camera cam = Camera.main;
         if (root != transform && cam != null)
             root.position = new Vector3(cam.transform.position.x, cam.transform.position.y, cam.transform.position.z + 40);
@@ -52,14 +52,6 @@ public class RateButton : HudElement
         else
             RateOurGame.ShowingRateScreen = false;
 
-        Destroy(Root().gameObject);
-    }
-
-    Transform Root()
-    {
-        Transform t = transform;
-        while (t.parent != null)
-            t = t.parent;
-        return t;
+        Destroy(transform.root.gameObject);
     }
 }

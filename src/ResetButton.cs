@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// In-game button (top right) that restarts the level. Ignored while a menu is up.
+/// In-game button (top right) that restarts the level.
 /// </summary>
 public class ResetButton : ScreenButton
 {
@@ -18,9 +18,6 @@ public class ResetButton : ScreenButton
 
     public override void MouseReleased()
     {
-        if (HudManager.MenuActive || OptionsMenuInGame.Paused)
-            return;
-
         base.MouseReleased();
 
         LevelLoader.Reset();

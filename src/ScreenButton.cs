@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// A HUD button that stays at a fixed point of the screen in front of the main camera and keeps
 /// its screen size while the camera zooms (scale 1 at orthographic size 384, like the menus).
+/// It is ignored while a menu is up or the game is paused.
 /// </summary>
 public class ScreenButton : HudElement
 {
@@ -27,6 +28,11 @@ public class ScreenButton : HudElement
     {
         base.Awake();
         baseScale = transform.localScale;
+    }
+
+    protected override bool Usable()
+    {
+        return base.Usable() && !HudManager.MenuActive && !OptionsMenuInGame.Paused;
     }
 
     protected override void LateUpdate()
