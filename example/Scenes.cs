@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -21,23 +20,13 @@ public static class Scenes
     }
 
     /// <summary>
-    /// Starts as the game does at launch: resets the engine and the game's launch-time statics,
-    /// registers the scenes, uses the preferences file (null: preferences in memory only) and loads
-    /// the scene.
+    /// Starts as the game does at launch: resets the engine, registers the scenes, uses the
+    /// preferences file (null: preferences in memory only) and loads the scene.
     /// </summary>
     public static void Boot(string scene = "mainmenu", string prefsFile = null)
     {
         Engine.Reset();
         Engine.PrefsFile = prefsFile;
-        MainMenu.firstBoot = true;
-        MainMenu.introShowing = true;
-        MainMenu.ShowRatingAfterGame = false;
-        typeof(MainMenu).GetField("authenticatedPlayed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        RateOurGame.ShowingRateScreen = false;
-        HudManager.firstMenu = typeof(MainMenu);
-        LevelMenu.startingOffset = 0;
-        AudioManager.sfxActive = -1;
-        typeof(AudioManager).GetField("totalTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
         Register();
         Engine.LoadScene(scene);
     }
@@ -79,7 +68,7 @@ public static class Scenes
         menu.FBButton = Art("FBButton", new Vector3(-520, -290, 10), 80, 80, false);
         menu.TWButton = Art("TWButton", new Vector3(-430, -290, 10), 80, 80, false);
         menu.FollowUs = Art("FollowUs", new Vector3(-475, -220, 10), 200, 50, false);
-        menu.Privolix = Art("Privolix", new Vector3(500, -300, 10), 160, 60, false);
+        menu.Privolix = Art("Logo", new Vector3(500, -300, 10), 160, 60, false);
         GameObject giftiz = Spawn("Prefabs/HUD/GiftizButton", "GiftizButton", typeof(PackedSprite), typeof(MeshRenderer), typeof(GiftizButton));
         giftiz.transform.position = new Vector3(520, 300, 10);
         giftiz.SetActiveRecursively(false);

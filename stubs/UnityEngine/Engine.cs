@@ -122,6 +122,9 @@ namespace UnityEngine
         /// <summary>WWW request timeout in seconds.</summary>
         public static float WebTimeout = 3f;
 
+        /// <summary>Called at the end of Reset: a host puts back statics of its own there.</summary>
+        public static event Action OnReset;
+
         /// <summary>Destroys everything and restores every engine setting to its default.</summary>
         public static void Reset()
         {
@@ -141,6 +144,7 @@ namespace UnityEngine
             GUI.color = Color.white;
             AudioListener.volume = 1f; AudioListener.pause = false;
             Seed(1);
+            OnReset?.Invoke();
         }
 
         // ---------------------------------------------------------------- registry
