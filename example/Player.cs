@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -163,21 +162,23 @@ public class Player
         return menus;
     }
 
-    /// <summary>Text of every visible TextSprite on screen, top to bottom, then left to right.</summary>
+    /// <summary>
+    /// Text of every visible TextSprite on screen, top to bottom, then left to right; each on one
+    /// line (line breaks read as spaces).
+    /// </summary>
     public static List<string> Texts()
     {
         return Object.FindObjectsOfType(typeof(TextSprite)).Cast<TextSprite>()
             .Where(t => t.Visible && OnScreen(t.transform.position))
             .OrderBy(t => -Mathf.Round(t.transform.position.y)).ThenBy(t => t.transform.position.x)
-            .Select(t => t.Text).ToList();
+            .Select(t => t.Text.Replace('\n', ' ')).ToList();
     }
 
-    /// <summary>The lizard's colour (Chameleon.currentColor is internal to the game).</summary>
+    /// <summary>The lizard's colour.</summary>
     public static string Colour(Swing lizard)
     {
         Chameleon cham = lizard.GetComponent<Chameleon>();
-        FieldInfo f = typeof(Chameleon).GetField("currentColor", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-        return cham && f != null ? f.GetValue(cham).ToString() : "-";
+        return cham ? cham.currentColor.ToString() : "-";
     }
 
     /// <summary>Screen position in pixels of a world point, through the main camera.</summary>
@@ -198,9 +199,10 @@ public class Player
     }
 
     /// <summary>
-    /// Where things are on screen, in pixels: buttons, the lizard, flowers, paint, stars, the bug
-    /// and the tops of the ground blocks; the score screen's stars and new-highscore mark; then the
-    /// debug overlay's labels.
+    /// Where things are on screen, in pixels: buttons, the lizard, the cursors that show, flowers
+    /// (where drawn, open or closed), paint, stars, the bug and the tops of the ground blocks; the
+    /// score screen's stars and new-highscore mark; the sky's material; then the debug overlay's
+    /// labels.
     /// </summary>
     public string Where()
     {
@@ -209,8 +211,17 @@ public class Player
             Add(seen, e.GetType().Name + (string.IsNullOrEmpty(e.text) ? "" : " '" + e.text + "'"), e.transform.position);
         foreach (Swing s in Object.FindObjectsOfType(typeof(Swing)))
             Add(seen, "lizard", s.transform.position);
+        foreach (ChamCursor c in Object.FindObjectsOfType(typeof(ChamCursor)))
+        {
+            Cursor(seen, "tongue", c.TongueObject);
+            Cursor(seen, "can't shoot", c.NoAction);
+            Cursor(seen, "walk", c.Walk);
+            Cursor(seen, "launch", c.Launch);
+        }
+        foreach (Swing s in Object.FindObjectsOfType(typeof(Swing)))
+            Cursor(seen, "walk", s.WalkCursor);
         foreach (AnchorPoint p in Object.FindObjectsOfType(typeof(AnchorPoint)))
-            Add(seen, "flower " + p.type + " " + p.color, p.transform.position);
+            Add(seen, "flower " + p.type + " " + p.color + (p.open ? " open" : " closed"), p.FlowerPos);
         foreach (Paint p in Object.FindObjectsOfType(typeof(Paint)))
             Add(seen, "paint " + p.PaintColor, p.transform.position);
         foreach (Star s in Object.FindObjectsOfType(typeof(Star)))
@@ -227,6 +238,9 @@ public class Player
         }
         foreach (GroundRect g in Object.FindObjectsOfType(typeof(GroundRect)))
             Add(seen, "ground " + g.color + " top", g.transform.position + Vector3.up * g.transform.localScale.y * 50);
+        foreach (LoadSkyMaterial sky in Object.FindObjectsOfType(typeof(LoadSkyMaterial)))
+            if (sky.renderer && sky.renderer.sharedMaterial)
+                seen.Add("sky " + sky.renderer.sharedMaterial.name);
         if (Engine.Labels.Count > 0)
             seen.Add("overlay " + string.Join("; ", Engine.Labels));
         return seen.Count > 0 ? string.Join(", ", seen) : "nothing on screen";
@@ -236,6 +250,14 @@ public class Player
     {
         if (OnScreen(world))
             seen.Add(what + " " + Pos(ToScreen(world)));
+    }
+
+    /// <summary>A cursor that can be seen: active, its renderer on and not fully transparent.</summary>
+    static void Cursor(List<string> seen, string kind, GameObject cursor)
+    {
+        if (cursor && cursor.active && cursor.renderer && cursor.renderer.enabled
+            && (!cursor.renderer.sharedMaterial || cursor.renderer.sharedMaterial.color.a > 0))
+            Add(seen, "cursor " + kind, cursor.transform.position);
     }
 
     static string Pos(Vector3 v)

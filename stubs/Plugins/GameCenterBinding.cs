@@ -1,7 +1,9 @@
 // Stand-in for the game-center binding plugin (player sign-in and achievements). The sign-in
 // service is not rebuilt: it is never available and no player is signed in. Achievement reports
-// are kept in `reported` so that the game's reporting can be observed.
+// are kept in `reported` and added to the engine's events, so that the game's reporting can be observed.
 using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
 
 /// <summary>
 /// Player sign-in and achievement reporting. Not available, not signed in.
@@ -64,9 +66,10 @@ public static class GameCenterBinding
 		completionBanners = true;
 	}
 
-	/// <summary>Records the report in `reported`.</summary>
+	/// <summary>Records the report in `reported` and as an "achievement ID PERCENT" event.</summary>
 	public static void reportAchievement(string id, float percent, bool showBanner)
 	{
 		reported.Add(new Achievement(id, percent, showBanner));
+		Engine.Events.Add("achievement " + id + " " + percent.ToString("0.##", CultureInfo.InvariantCulture));
 	}
 }
