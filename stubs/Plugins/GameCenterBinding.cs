@@ -31,12 +31,6 @@ public static class GameCenterBinding
 	/// <summary>Every achievement reported, oldest first.</summary>
 	public static List<Achievement> reported = new List<Achievement>();
 
-	/// <summary>Number of sign-in requests made.</summary>
-	public static int authenticateRequests;
-
-	/// <summary>Set once the game asks for completion banners.</summary>
-	public static bool completionBanners;
-
 	/// <summary>Name of the signed-in player: empty, as nobody is signed in.</summary>
 	public static string playerAlias()
 	{
@@ -53,15 +47,13 @@ public static class GameCenterBinding
 		return false;
 	}
 
-	/// <summary>Asks for sign-in; counted, and nobody gets signed in.</summary>
+	/// <summary>Asks for sign-in; nobody gets signed in.</summary>
 	public static void authenticateLocalPlayer()
 	{
-		authenticateRequests++;
 	}
 
 	public static void showCompletionBannerForAchievements()
 	{
-		completionBanners = true;
 	}
 
 	/// <summary>Records the report in `reported`.</summary>

@@ -111,12 +111,11 @@ public class Sprite : SpriteBase
 }
 
 /// <summary>
-/// One frame of a packed sprite: its rectangle on the texture.
+/// One frame of a packed sprite.
 /// </summary>
 [System.Serializable]
 public class CSpriteFrame
 {
-	public Rect uvs = new Rect(0f, 0f, 1f, 1f);
 }
 
 /// <summary>
@@ -132,8 +131,6 @@ public class TextureAnim
 		/// <summary>Stays on the last frame and stops.</summary>
 		Do_Nothing,
 		/// <summary>Goes back to animation 0 and plays it.</summary>
-		Revert_To_Static,
-		/// <summary>Same as Revert_To_Static.</summary>
 		PlayDefaultAnim
 	}
 

@@ -127,12 +127,11 @@ namespace UnityEngine
         Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
         Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
         public Shader shader;
-        public int renderQueue = -1;
 
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader; renderQueue = source.renderQueue;
+            shader = source.shader;
             m_floats = new Dictionary<string, float>(source.m_floats);
             m_colors = new Dictionary<string, Color>(source.m_colors);
             m_textures = new Dictionary<string, Texture>(source.m_textures);
@@ -169,9 +168,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
 
         /// <summary>The first active, enabled Camera on an object tagged "MainCamera".</summary>
         public static Camera main
@@ -187,15 +184,10 @@ namespace UnityEngine
             }
         }
 
-        // World units per pixel at depth z (for a perspective camera), or of the orthographic view.
-        float UnitsPerPixel(float z) => orthographic
-            ? orthographicSize / (Screen.height / 2f)
-            : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) / (Screen.height / 2f);
-
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             var t = transform;
-            float u = UnitsPerPixel(p.z);
+            float u = orthographicSize / (Screen.height / 2f);   // world units per pixel
             var local = new Vector3((p.x - Screen.width / 2f) * u, (p.y - Screen.height / 2f) * u, p.z);
             return t.position + t.rotation * local;
         }
@@ -205,55 +197,29 @@ namespace UnityEngine
     {
         public bool enableEmission = true;
         public bool loop = true;
-        public bool playOnAwake = true;
-        public float duration = 5f;
-        public float playbackSpeed = 1f;
-        [NoClone] bool m_playing, m_paused;
-        [NoClone] float m_time;
-
-        public void Play() { m_playing = true; m_paused = false; }
-        internal override void EngineAwake() { if (playOnAwake) Play(); }
-        internal void Advance(float dt)
-        {
-            if (!m_playing || m_paused) return;
-            m_time += dt * playbackSpeed;
-            if (!loop && m_time >= duration) { m_playing = false; }
-        }
     }
 
     // ---------------------------------------------------------------- animation
 
-    public enum WrapMode { Loop = 2, PingPong = 4, Default = 0 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum PlayMode { StopSameLayer = 0 }
-
-    /// <summary>A named clip with a length in seconds; prefabs write <c>{name=Open length=0.5 loop=1}</c>.</summary>
+    /// <summary>A named clip with a length in seconds; prefabs write <c>{name=Open length=0.5}</c>.</summary>
     public class AnimationClip : Object
     {
         public float length;
-        public bool loop;
-        public WrapMode wrapMode = WrapMode.Default;
         public AnimationClip() { }
-        internal bool Loops => loop || wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
     }
 
     public class AnimationState
     {
         internal AnimationClip m_clip;
         public float time;
-        public float speed = 1f;
-        public bool enabled;
-        public WrapMode wrapMode;
         public string name => m_clip.name;
-        internal bool Loops => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || (wrapMode == WrapMode.Default && m_clip.Loops);
     }
 
+    /// <summary>Plays its clips once each, in turn when queued (no clip loops).</summary>
     public class Animation : Behaviour
     {
         public List<AnimationClip> clips = new List<AnimationClip>();
-        public AnimationClip clip;
         public bool playAutomatically = true;
-        public WrapMode wrapMode = WrapMode.Default;
         [NoClone] Dictionary<string, AnimationState> m_states;
         [NoClone] AnimationState m_current;
         [NoClone] readonly List<AnimationState> m_queue = new List<AnimationState>();
@@ -263,8 +229,7 @@ namespace UnityEngine
             if (m_states == null)
             {
                 m_states = new Dictionary<string, AnimationState>();
-                foreach (var c in clips) if (c != null && !m_states.ContainsKey(c.name)) m_states[c.name] = new AnimationState { m_clip = c, wrapMode = wrapMode };
-                if (clip != null && !m_states.ContainsKey(clip.name)) m_states[clip.name] = new AnimationState { m_clip = clip, wrapMode = wrapMode };
+                foreach (var c in clips) if (c != null && !m_states.ContainsKey(c.name)) m_states[c.name] = new AnimationState { m_clip = c };
             }
             return n != null && m_states.TryGetValue(n, out var s) ? s : null;
         }
@@ -272,43 +237,37 @@ namespace UnityEngine
         public bool isPlaying => m_current != null;
         public bool IsPlaying(string name) => m_current != null && m_current.name == name;
 
-        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
-        public bool Play(string animation, PlayMode mode)
+        public bool Play(string animation)
         {
             var s = State(animation);
-            if (s == null) { Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
-            if (m_current != null && m_current != s) m_current.enabled = false;
+            if (s == null) return false;
             m_queue.Clear();
-            s.time = 0f; s.enabled = true;
+            s.time = 0f;
             m_current = s;
             return true;
         }
-        public AnimationState PlayQueued(string animation) => PlayQueued(animation, QueueMode.CompleteOthers);
-        public AnimationState PlayQueued(string animation, QueueMode queue)
+        public AnimationState PlayQueued(string animation)
         {
             var s = State(animation);
             if (s == null) return null;
-            if (queue == QueueMode.PlayNow || m_current == null) { Play(animation); return s; }
+            if (m_current == null) { Play(animation); return s; }
             m_queue.Add(s);
             return s;
         }
-        public void Stop() { if (m_current != null) m_current.enabled = false; m_current = null; m_queue.Clear(); }
+        public void Stop() { m_current = null; m_queue.Clear(); }
 
-        internal override void EngineAwake() { if (playAutomatically && clip != null) Play(clip.name); }
         internal void Advance(float dt)
         {
             if (!enabled || m_current == null) return;
             var s = m_current;
-            s.time += dt * s.speed;
+            s.time += dt;
             if (s.m_clip.length <= 0f || s.time < s.m_clip.length) return;
-            if (s.Loops && m_queue.Count == 0) { s.time = s.m_clip.length > 0 ? s.time % s.m_clip.length : 0f; return; }
             float over = s.time - s.m_clip.length;
-            s.enabled = false;
             m_current = null;
             if (m_queue.Count > 0)
             {
                 var next = m_queue[0]; m_queue.RemoveAt(0);
-                next.time = Mathf.Max(0f, over); next.enabled = true;
+                next.time = Mathf.Max(0f, over);
                 m_current = next;
             }
         }
@@ -329,7 +288,6 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         [NoClone] bool m_playing;
         [NoClone] float m_time;
 
@@ -345,11 +303,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Record(c, volume * volumeScale); }
 
-        void Record(AudioClip c, float vol)
-        {
-            if (mute) return;
-            Engine.Events.Add("sound " + c.name + " vol=" + F(vol) + " pitch=" + F(pitch));
-        }
+        void Record(AudioClip c, float vol) => Engine.Events.Add("sound " + c.name + " vol=" + F(vol) + " pitch=" + F(pitch));
         static string F(float f) => f.ToString(CultureInfo.InvariantCulture);
 
         internal override void EngineAwake() { if (playOnAwake && clip != null && enabled) Play(); }
@@ -365,11 +319,7 @@ namespace UnityEngine
         }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1f;
-        public static bool pause;
-    }
+    public class AudioListener : Behaviour { }
 
     // ---------------------------------------------------------------- debug drawing and GUI (nothing is drawn)
 
@@ -382,8 +332,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
-    public sealed class GUILayoutOption { }
-
     public static class GUI
     {
         public static Color color = Color.white;
@@ -391,7 +339,7 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static void Label(string text, params GUILayoutOption[] options) => Engine.Labels.Add(text);
+        public static void Label(string text) => Engine.Labels.Add(text);
     }
 
     public static class Screen

@@ -25,14 +25,8 @@ namespace UnityEngine
         public static readonly List<string> Events = new List<string>();
         /// <summary>GUILayout.Label texts of the current frame (cleared at the start of each frame).</summary>
         public static readonly List<string> Labels = new List<string>();
-        /// <summary>Debug.Log/LogWarning/LogError output and exceptions thrown by scripts.</summary>
-        public static readonly List<string> Logs = new List<string>();
-        /// <summary>Errors only (Debug.LogError, exceptions thrown by scripts, bad prefab lines).</summary>
+        /// <summary>Debug.LogError output, exceptions thrown by scripts and bad prefab lines.</summary>
         public static readonly List<string> Errors = new List<string>();
-        /// <summary>When true, Debug.Log output is also written to the console.</summary>
-        public static bool PrintLogs;
-        /// <summary>When true, exceptions thrown by script messages propagate out of Step.</summary>
-        public static bool RethrowExceptions;
 
         public static int ScreenWidth = 960;
         public static int ScreenHeight = 640;
@@ -52,19 +46,17 @@ namespace UnityEngine
                 if (!g.m_destroyed && g.m_transform.m_parent == null && !g.m_dontDestroy) DestroyNow(g);
             s_pendingDestroy.RemoveAll(p => !Object.Alive(p.Key));
             Application.s_loadedLevelName = name;
-            Time.s_levelLoadTime = Time.s_time;
             Compact();
             builder?.Invoke();
         }
 
-        /// <summary>Steps one frame of dt seconds (scaled by Time.timeScale).</summary>
+        /// <summary>Steps one frame of dt seconds.</summary>
         public static void Step(float dt = 1f / 60f)
         {
             Labels.Clear();
             Time.s_frameCount++;
             Time.s_realtime += dt;
-            Time.s_unscaledDeltaTime = dt;
-            Time.s_deltaTime = dt * Time.timeScale;
+            Time.s_deltaTime = dt;
             Time.s_time += Time.s_deltaTime;
             Input.BeginFrame();
 
@@ -91,7 +83,6 @@ namespace UnityEngine
             RunDestroys();
             if (s_pendingLevel != null) { var l = s_pendingLevel; s_pendingLevel = null; LoadScene(l); }
             Compact();
-            Input.EndFrame();
         }
 
         /// <summary>Steps 60 frames a second for the given time.</summary>
@@ -100,8 +91,6 @@ namespace UnityEngine
             int frames = (int)Math.Round(seconds * 60f);
             for (int i = 0; i < frames; i++) Step(1f / 60f);
         }
-
-        public static void Seed(int seed) => Random.s_rng = new System.Random(seed);
 
         /// <summary>Mouse position in screen pixels ((0,0) bottom-left) and button 0; also drives
         /// "Fire1" and, while down, one touch (unless SetTouches set some).</summary>
@@ -117,10 +106,6 @@ namespace UnityEngine
         /// <summary>Folder that Resources.Load reads (null = "Resources" beside the application).</summary>
         public static string ResourcesPath { get => s_resourcesPath; set { s_resourcesPath = value; Resources.ResetAll(); } }
         static string s_resourcesPath;
-        /// <summary>When false, WWW fails at once with error "network disabled".</summary>
-        public static bool WebEnabled = true;
-        /// <summary>WWW request timeout in seconds.</summary>
-        public static float WebTimeout = 3f;
 
         /// <summary>Destroys everything and restores every engine setting to its default.</summary>
         public static void Reset()
@@ -131,7 +116,7 @@ namespace UnityEngine
             s_objects.Clear(); s_templates.Clear(); s_components.Clear(); s_assets.Clear();
             s_pendingDestroy.Clear(); s_scenes.Clear(); s_pendingLevel = null;
             s_invokes.Clear();
-            Events.Clear(); Labels.Clear(); Logs.Clear(); Errors.Clear();
+            Events.Clear(); Labels.Clear(); Errors.Clear();
             ScreenWidth = 960; ScreenHeight = 640;
             Time.ResetAll(); Input.ResetAll(); Physics.ResetAll();
             PlayerPrefs.ResetAll();
@@ -139,8 +124,7 @@ namespace UnityEngine
             Application.ResetAll();
             SystemInfo.graphicsDeviceVersion = "OpenGL ES 2.0";
             GUI.color = Color.white;
-            AudioListener.volume = 1f; AudioListener.pause = false;
-            Seed(1);
+            Random.s_rng = new System.Random(1);
         }
 
         // ---------------------------------------------------------------- registry
@@ -260,9 +244,7 @@ namespace UnityEngine
             if (type == typeof(Transform)) return g.m_transform;
             if (requirements)
                 foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                        if (req != null && g.GetComponent(req) == null)
-                            AddComponent(g, req == typeof(Renderer) ? typeof(MeshRenderer) : req == typeof(Collider) ? typeof(BoxCollider) : req, true);
+                    if (g.GetComponent(rc.m_Type0) == null) AddComponent(g, rc.m_Type0, true);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(g, c);
             if (g.Live) AwakeOne(c);
@@ -360,7 +342,6 @@ namespace UnityEngine
                 if (c.m_destroyed || !c.m_go.Live) continue;
                 if (c is Animation an) an.Advance(dt);
                 else if (c is AudioSource au) au.Advance(dt);
-                else if (c is ParticleSystem ps) ps.Advance(dt);
             }
         }
 
@@ -378,9 +359,8 @@ namespace UnityEngine
         internal static void Report(Exception e, Object context)
         {
             string s = "exception in " + (Object.Alive(context) ? context.ToString() : "?") + ": " + e;
-            Logs.Add(s); Errors.Add(s);
+            Errors.Add(s);
             Console.Error.WriteLine(s);
-            if (RethrowExceptions) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw();
         }
 
         internal sealed class Messages
@@ -434,18 +414,18 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Invoke
 
-        sealed class InvokeEntry { public MonoBehaviour mb; public string name; public float due; public float repeat; public long seq; }
+        sealed class InvokeEntry { public MonoBehaviour mb; public string name; public float due; public long seq; }
         static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
         static long s_invokeSeq;
 
-        internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour mb, string name, float delay)
         {
             if (Messages.Get(mb.GetType()).ByName(name) == null)
             {
                 Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + name + " couldn't be called.");
                 return;
             }
-            s_invokes.Add(new InvokeEntry { mb = mb, name = name, due = Time.time + delay, repeat = repeat, seq = ++s_invokeSeq });
+            s_invokes.Add(new InvokeEntry { mb = mb, name = name, due = Time.time + delay, seq = ++s_invokeSeq });
         }
 
         static void RunInvokes()
@@ -458,7 +438,6 @@ namespace UnityEngine
             {
                 if (!s_invokes.Remove(e)) continue;
                 if (e.mb.m_destroyed) continue;
-                if (e.repeat > 0f) { e.due += e.repeat; if (e.due <= now) e.due = now + e.repeat; s_invokes.Add(e); }
                 var m = Messages.Get(e.mb.GetType()).ByName(e.name);
                 if (m != null) Call(e.mb, m, null);
             }

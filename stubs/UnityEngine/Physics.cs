@@ -8,71 +8,28 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
-    }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public float drag;
-        public float angularDrag = 0.05f;
-        public float mass = 1f;
         public bool useGravity = true;
         public bool isKinematic;
-        public bool freezeRotation;
-        public RigidbodyConstraints constraints;
-        public float maxAngularVelocity = 7f;
-        [NoClone] internal Vector3 m_force, m_impulse, m_torque;
-        [NoClone] bool m_sleeping;
+        [NoClone] internal Vector3 m_force;
 
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: m_force += force / Mathf.Max(mass, 1e-7f); break;
-                case ForceMode.Acceleration: m_force += force; break;
-                case ForceMode.Impulse: m_impulse += force / Mathf.Max(mass, 1e-7f); break;
-                case ForceMode.VelocityChange: m_impulse += force; break;
-            }
-            m_sleeping = false;
-        }
+        public void AddForce(Vector3 force) => m_force += force;
         /// <summary>Like AddForce (no torque in this stand-in).</summary>
-        public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force, ForceMode.Force);
+        public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force);
 
         internal void Integrate(float dt)
         {
-            if (isKinematic) { m_force = m_impulse = m_torque = Vector3.zero; return; }
-            var v = velocity + m_impulse + m_force * dt;
+            if (isKinematic) { m_force = Vector3.zero; return; }
+            var v = velocity + m_force * dt;
             if (useGravity) v += Physics.gravity * dt;
             v *= Mathf.Clamp01(1f - drag * dt);
-            var av = angularVelocity + m_torque * dt;
-            av *= Mathf.Clamp01(1f - angularDrag * dt);
-            if (av.magnitude > maxAngularVelocity) av = av.normalized * maxAngularVelocity;
-            m_force = m_impulse = m_torque = Vector3.zero;
-            var c = constraints;
-            if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
-            if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
-            if ((c & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
-            if (freezeRotation || (c & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation) av = Vector3.zero;
-            else
-            {
-                if ((c & RigidbodyConstraints.FreezeRotationX) != 0) av.x = 0;
-                if ((c & RigidbodyConstraints.FreezeRotationY) != 0) av.y = 0;
-                if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) av.z = 0;
-            }
-            velocity = v; angularVelocity = av;
-            if (m_sleeping) return;
+            m_force = Vector3.zero;
+            velocity = v;
             if (v.sqrMagnitude > 0f) transform.position += v * dt;
-            float w = av.magnitude;
-            if (w > 0f) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, av / w) * transform.rotation;
         }
     }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         internal string m_text = "";
-        internal byte[] m_bytes = new byte[0];
         public TextAsset() { }
         public string text => m_text;
         public override string ToString() => m_text;
@@ -23,7 +22,7 @@ namespace UnityEngine
         static Dictionary<string, List<string>> s_index;   // lower-case path without extension -> files
         static string s_indexRoot;
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
-        static readonly string[] s_order = { ".prefab", ".mat", ".txt", ".bytes", ".json", ".xml", ".csv", ".wav", ".ogg", ".mp3", ".aif", ".aiff", ".png", ".jpg", ".jpeg", ".tga", ".psd" };
+        static readonly string[] s_order = { ".prefab", ".mat", ".txt", ".wav", ".png" };
 
         internal static void ResetAll() { s_cache.Clear(); s_index = null; }
 
@@ -90,12 +89,12 @@ namespace UnityEngine
                         return PrefabReader.Read(File.ReadAllText(file), Path.GetFileName(file));
                     case ".mat":
                         return ReadMaterial(File.ReadAllText(file), name);
-                    case ".txt": case ".json": case ".xml": case ".csv": case ".bytes":
-                        return new TextAsset { name = name, m_text = File.ReadAllText(file), m_bytes = File.ReadAllBytes(file) };
-                    case ".wav": case ".ogg": case ".mp3": case ".aif": case ".aiff":
-                        return ReadAudio(file, name, ext);
-                    case ".png": case ".jpg": case ".jpeg": case ".tga": case ".psd":
-                        return ReadTexture(file, name, ext);
+                    case ".txt":
+                        return new TextAsset { name = name, m_text = File.ReadAllText(file) };
+                    case ".wav":
+                        return ReadAudio(file, name);
+                    case ".png":
+                        return ReadTexture(file, name);
                 }
             }
             catch (Exception e) { Debug.LogError("Resources: cannot read " + file + ": " + e.Message); }
@@ -120,8 +119,6 @@ namespace UnityEngine
                         m.mainTexture = tex;
                         break;
                     case "color": m.color = (Color)PrefabReader.ParseSimple(typeof(Color), v); break;
-                    case "shader": m.shader = new Shader(v); break;
-                    case "renderQueue": m.renderQueue = int.Parse(v, CultureInfo.InvariantCulture); break;
                     default:
                         var f = PrefabReader.Floats(v);
                         if (f.Length >= 3) m.SetColor(k, new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f));
@@ -132,10 +129,9 @@ namespace UnityEngine
             return m;
         }
 
-        static AudioClip ReadAudio(string file, string name, string ext)
+        static AudioClip ReadAudio(string file, string name)
         {
             var clip = new AudioClip { name = name };
-            if (ext != ".wav") return clip;
             var b = File.ReadAllBytes(file);
             if (b.Length < 12 || Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || Encoding.ASCII.GetString(b, 8, 4) != "WAVE") return clip;
             int pos = 12, byteRate = 0;
@@ -159,11 +155,11 @@ namespace UnityEngine
             return clip;
         }
 
-        static Texture2D ReadTexture(string file, string name, string ext)
+        static Texture2D ReadTexture(string file, string name)
         {
             int w = 0, h = 0;
             var b = File.ReadAllBytes(file);
-            if (ext == ".png" && b.Length >= 24)
+            if (b.Length >= 24)
             {
                 w = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
                 h = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
@@ -294,10 +290,9 @@ namespace UnityEngine
 
         void Send(HttpContent content)
         {
-            if (!Engine.WebEnabled) { error = "network disabled"; return; }
             try
             {
-                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(Math.Max(0.1f, Engine.WebTimeout)) })
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(3) })
                 {
                     var resp = content != null ? client.PostAsync(url, content).GetAwaiter().GetResult() : client.GetAsync(url).GetAwaiter().GetResult();
                     bytes = resp.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
