@@ -7,29 +7,6 @@ using Object = UnityEngine.Object;
 /// <summary>The start-up overview, the following camera and the touch cursors.</summary>
 public class CameraTests
 {
-    static string At(Vector3 world)
-    {
-        Vector3 s = Player.ToScreen(world);
-        return Mathf.RoundToInt(s.x) + " " + Mathf.RoundToInt(s.y);
-    }
-
-    static bool OnScreen(Vector3 world)
-    {
-        Vector3 s = Player.ToScreen(world);
-        return s.x >= 0 && s.x <= Screen.width && s.y >= 0 && s.y <= Screen.height;
-    }
-
-    /// <summary>Boots the level, lets the overview start and taps it away.</summary>
-    static Player StartLevel(int theme, int level)
-    {
-        Scenes.BootLevel(theme, level);
-        Player player = new Player();
-        player.Run("wait 3");
-        player.Run("tap 480 320");
-        player.Run("wait 2");
-        return player;
-    }
-
     [Fact]
     public void OverviewShowsTheLevelUntilATapAndScrollingOutShowsItAgain()
     {
@@ -66,7 +43,7 @@ public class CameraTests
     [Fact]
     public void CameraFramesTheLizardAndFlowerThenFollowsItsFall()
     {
-        Player player = StartLevel(0, 0);
+        Player player = Start(0, 0);
         Camera cam = Camera.main;
         CameraFollow follow = cam.GetComponent<CameraFollow>();
         Swing lizard = Object.FindObjectOfType<Swing>();
@@ -77,7 +54,7 @@ public class CameraTests
         float restY = cam.transform.position.y;
 
         // Swing on the flower, let go early: the lizard drops into the gap.
-        player.Run("tap " + At(flower.transform.position));
+        player.Run(At("tap", flower.transform.position));
         player.Run("wait 1.2");
         player.Run("tap 480 320");
         float lowest = restY;
@@ -124,7 +101,7 @@ public class CameraTests
     [InlineData(0f, 2000f, 300f)]
     public void ViewStaysInsideTheLevelsViewBounds(float xViewMin, float xViewMax, float expectedX)
     {
-        StartLevel(0, 0);
+        Start(0, 0);
         CameraFollow follow = Object.FindObjectOfType<CameraFollow>();
         follow.xViewMin = xViewMin;
         follow.xViewMax = xViewMax;
@@ -136,7 +113,7 @@ public class CameraTests
     public void CursorShowsWhatATouchWouldDo()
     {
         // 1-9: a blue flower while the lizard is green, and the ground it stands on.
-        StartLevel(0, 8);
+        Start(0, 8);
         ChamCursor cursor = Object.FindObjectOfType<ChamCursor>();
         Swing lizard = Object.FindObjectOfType<Swing>();
         AnchorPoint blue = Object.FindObjectsOfType(typeof(AnchorPoint)).Cast<AnchorPoint>().Single(a => a.color == GroundRect.GroundColor.Blue);
@@ -150,7 +127,7 @@ public class CameraTests
         Release();
 
         // 1-11: a fling cannon of the lizard's colour; once inside, a touch aims the launch.
-        StartLevel(0, 10);
+        Start(0, 10);
         cursor = Object.FindObjectOfType<ChamCursor>();
         AnchorPoint cannon = Object.FindObjectOfType<AnchorPoint>();
         Press(cannon.transform.position);

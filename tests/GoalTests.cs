@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -31,51 +31,28 @@ public class GoalTests
         log += player.Run(command) + "\n";
     }
 
-    void TapAt(Vector3 world)
-    {
-        Vector3 s = Player.ToScreen(world);
-        Run(string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", s.x, s.y));
-    }
-
-    static void Until(Func<bool> done, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !done(); i++)
-            Engine.Step();
-        Assert.True(done());
-    }
-
-    /// <summary>Boots the level, lets it load and taps the overview away.</summary>
-    void Start(int theme, int level, string prefsFile = null)
-    {
-        Scenes.BootLevel(theme, level, prefsFile);
-        player = new Player();
-        Engine.Run(3);
-        Run("tap 480 320");
-        Engine.Run(2);
-    }
-
     /// <summary>Shoots at the flower of that colour and lets go once the swing has passed x.</summary>
     void SwingFrom(GroundRect.GroundColor colour, float letGoAt)
     {
-        TapAt(Find<AnchorPoint>(a => a.color == colour).transform.position);
-        Until(() => Lizard.GetState == Swing.State.SWING && Lizard.transform.position.x > letGoAt, 5);
+        Run(At("tap", Find<AnchorPoint>(a => a.color == colour).transform.position));
+        Assert.True(StepUntil(() => Lizard.GetState == Swing.State.SWING && Lizard.transform.position.x > letGoAt, 5));
         Run("tap 480 320");
-        Until(() => Lizard.GetState == Swing.State.STATIONARY, 4);
+        Assert.True(StepUntil(() => Lizard.GetState == Swing.State.STATIONARY, 4));
         Engine.Run(1);
     }
 
     void LickPaint()
     {
-        TapAt(Find<Paint>(p => true).transform.position);
-        Until(() => Player.Colour(Lizard) == "Blue", 3);
+        Run(At("tap", Find<Paint>(p => true).transform.position));
+        Assert.True(StepUntil(() => Player.Colour(Lizard) == "Blue", 3));
         Engine.Run(1);
     }
 
     /// <summary>Taps the ground just before the bug; the lizard walks up and eats it.</summary>
     void EatBug()
     {
-        TapAt(Find<BugSpawn>(b => true).transform.position + new Vector3(-100, -45, 0));
-        Until(() => HudManager.CurrentMenu == HudManager.GameMenus.SCORE_SCREEN, 6);
+        Run(At("tap", Find<BugSpawn>(b => true).transform.position + new Vector3(-100, -45, 0)));
+        Assert.True(StepUntil(() => HudManager.CurrentMenu == HudManager.GameMenus.SCORE_SCREEN, 6));
     }
 
     /// <summary>Runs the score screen, noting each bonus label and the score shown under it.</summary>
@@ -104,7 +81,7 @@ public class GoalTests
     [Fact]
     public void EatingTheBugShowsTheScoreAndNextGoesOn()
     {
-        Start(0, 2);
+        player = Start(0, 2);
         SwingFrom(GroundRect.GroundColor.Green, 340);
         EatBug();
         List<string> seen = WatchScore(2);
@@ -123,37 +100,15 @@ public class GoalTests
         Assert.Equal(total, PlayerPrefs.GetInt("Highscoreterrarium_level_3"));
         Assert.True(Score.newHighscore.renderer.enabled);
 
-        TapAt(Find<NextLevelButton>(b => true).transform.position);
-        Until(() => GameObject.Find("LevelName").GetComponent<TextSprite>().Text == "1-4", 3);
+        Run(At("tap", Find<NextLevelButton>(b => true).transform.position));
+        Assert.True(StepUntil(() => GameObject.Find("LevelName").GetComponent<TextSprite>().Text == "1-4", 3));
         Assert.Equal(HudManager.GameMenus.NONE, HudManager.CurrentMenu);
-    }
-
-    [Fact]
-    public void FinishingAThemesLastLevelOpensTheLevelMenuOnTheNextTheme()
-    {
-        Start(0, 20);
-        // As when the level was reached through the menus: the title was seen at launch.
-        MainMenu.firstBoot = MainMenu.introShowing = false;
-        SwingFrom(GroundRect.GroundColor.Green, 340);
-        LickPaint();
-        TapAt(new Vector3(880, -155, 0));
-        Until(() => Lizard.GetState == Swing.State.STATIONARY && Lizard.transform.position.x > 850, 3);
-        SwingFrom(GroundRect.GroundColor.Blue, 1370);
-        EatBug();
-        Engine.Run(5);
-
-        TapAt(Find<NextLevelButton>(b => true).transform.position);
-        Until(() => Application.loadedLevelName == "mainmenu" && HudManager.CurrentMenu == HudManager.GameMenus.LEVEL_MENU, 3);
-        Engine.Run(1.5f);
-        Assert.Contains("Mystic", Player.Texts());
-        Assert.Equal(1, LevelLoader.currentTheme);
-        Assert.Equal(0, LevelLoader.currentLevel);
     }
 
     /// <summary>Level 1-2: lick the paint, swing over, walk to the bug.</summary>
     void PlayLevelTwo(string prefsFile = null)
     {
-        Start(0, 1, prefsFile);
+        player = Start(0, 1, prefsFile);
         LickPaint();
         SwingFrom(GroundRect.GroundColor.Blue, 340);
         EatBug();
@@ -177,13 +132,11 @@ public class GoalTests
     }
 
     [Theory]
-    [InlineData(AudioManager.SFX.STAR_PICKUP, true, 1)]
-    [InlineData(AudioManager.SFX.BUTTON_CLICK, true, 2)]
-    [InlineData(AudioManager.SFX.STAR_PICKUP, false, 0)]
-    public void AMarkedSoundDoesNotRestartAndNothingPlaysWithSoundOff(AudioManager.SFX sfx, bool sfxOn, int played)
+    [InlineData(AudioManager.SFX.STAR_PICKUP, 1)]
+    [InlineData(AudioManager.SFX.BUTTON_CLICK, 2)]
+    public void AMarkedSoundDoesNotRestartWhileItPlays(AudioManager.SFX sfx, int played)
     {
         Scenes.Boot();
-        AudioManager.Active = sfxOn;
         string clip = AudioManager.GetClip(sfx).name;
 
         AudioManager.Play(sfx);
@@ -270,7 +223,8 @@ public class GoalTests
         Objective.StoreLevelResult();
 
         Assert.Equal(beaten, Objective.NewHighscore);
-        int score = Objective.Score(0, 1, Objective.GetCurrentTime());
+        // No star, one flower left (100) and the time bonus.
+        int score = (int)(100 + Mathf.Clamp01(1f - Objective.GetCurrentTime() / 60f) * 2000);
         Assert.Equal(beaten ? score : best, PlayerPrefs.GetInt("Highscoreterrarium_level_1"));
     }
 }

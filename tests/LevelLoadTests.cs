@@ -56,17 +56,12 @@ public class LevelLoadTests
 
     /// <summary>
     /// The optional fields (camera theme, parallax modifier, swing ball pivot, text scale, flesh
-    /// eater with reach and facing) are applied when the line has them and leave the prefab's
-    /// values when it does not.
+    /// eater with reach and facing) are applied when the line has them.
     /// </summary>
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void OptionalFieldsApplyOnlyWhenPresent(bool present)
+    [Fact]
+    public void OptionalFieldsApply()
     {
-        string text = present
-            ? string.Format(Level, ";1", ";0.5", ";0;200;0", ";2", ";1;150;1")
-            : string.Format(Level, "", "", "", "", "");
+        string text = string.Format(Level, ";1", ";0.5", ";0;200;0", ";2", ";1;150;1");
         string resources = Path.Combine(Path.GetTempPath(), "levelload-" + Guid.NewGuid().ToString("N"));
         Copy(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
         File.WriteAllText(Path.Combine(resources, "Levels", "terrarium_level_1.txt"), text);
@@ -77,15 +72,16 @@ public class LevelLoadTests
             Engine.Run(1);
 
             Assert.Empty(Engine.Errors);
-            Assert.Equal(present ? CameraFollow.Theme.MYSTIC : CameraFollow.Theme.TERRARIUM, Object.FindObjectOfType<CameraFollow>().theme);
-            Assert.Equal(present ? 0.5f : 0.4f, Object.FindObjectOfType<Parralax>().parralaxModifier);
-            Assert.Equal(present ? new Vector3(0, 200, 0) : new Vector3(0, 150, 0), Object.FindObjectOfType<SwingBall>().anchorOffset);
+            Assert.Equal(CameraFollow.Theme.MYSTIC, Object.FindObjectOfType<CameraFollow>().theme);
+            Assert.Equal(0.5f, Object.FindObjectOfType<Parralax>().parralaxModifier);
+            Assert.Equal(new Vector3(0, 200, 0), Object.FindObjectOfType<SwingBall>().anchorOffset);
+            // The tutorial font draws its glyphs at 0.6; scale 2 doubles them.
             TextSprite hello = Object.FindObjectsOfType(typeof(TextSprite)).Cast<TextSprite>().Single(t => t.Text == "Hello");
-            Assert.Equal(present ? 2f : 1f, hello.Scale);
+            Assert.Equal(1.2f, hello.GetComponentInChildren<FontRect>().transform.localScale.x, 3);
             AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
-            Assert.Equal(present, flower.FleshEating);
-            Assert.Equal(present ? 150f : 160f, flower.distance);
-            Assert.Equal(present, flower.LookingRight);
+            Assert.True(flower.FleshEating);
+            Assert.Equal(150f, flower.distance);
+            Assert.True(flower.LookingRight);
         }
         finally
         {

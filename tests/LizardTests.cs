@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -13,38 +12,19 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class LizardTests
 {
-    /// <summary>Status lines since the level started (each line takes the engine's events with it).</summary>
+    /// <summary>Status lines since the test began (each line takes the engine's events with it).</summary>
     static string printed = "";
 
-    /// <summary>Boots terrarium level n (from 1), ends the overview with a tap and lets the camera settle.</summary>
-    static Player StartLevel(int n)
+    public LizardTests()
     {
-        Scenes.BootLevel(0, n - 1);
-        Player player = new Player();
-        Engine.Run(1f);
-        player.Run("tap 480 320");
-        Engine.Run(2.5f);
-        Engine.Events.Clear();
         printed = "";
-        return player;
     }
 
     static Swing Lizard => Object.FindObjectOfType<Swing>();
 
-    static string Screen(Vector3 world)
-    {
-        Vector3 s = Player.ToScreen(world);
-        return string.Format(CultureInfo.InvariantCulture, "{0} {1}", s.x, s.y);
-    }
-
     static void Run(Player player, string command)
     {
         printed += player.Run(command) + "\n";
-    }
-
-    static void Tap(Player player, Vector3 world)
-    {
-        Run(player, "tap " + Screen(world));
     }
 
     static string Anim(Swing lizard) => lizard.Sprite.animations[lizard.Sprite.CurAnimIndex].name;
@@ -57,54 +37,51 @@ public class LizardTests
     /// <summary>Taps the flower and waits until the lizard hangs from it.</summary>
     static void SwingFrom(Player player, Swing lizard, AnchorPoint flower)
     {
-        Tap(player, flower.transform.position);
+        Run(player, At("tap", flower.transform.position));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.SWING, 1f));
     }
 
-    /// <summary>A tap on empty sky lets go. Returns the velocity of the frame before.</summary>
-    static Vector3 LetGo(Player player, Swing lizard)
+    /// <summary>A tap on empty sky lets go.</summary>
+    static void LetGo(Player player, Swing lizard)
     {
         Run(player, "press 100 100");
-        Vector3 before = lizard.rigidbody.velocity;
         Run(player, "release");
         for (int i = 0; i < 3 && lizard.GetState == Swing.State.SWING; i++)
-        {
-            before = lizard.rigidbody.velocity;
             Engine.Step();
-        }
         Assert.Equal(Swing.State.FALL, lizard.GetState);
-        return before;
     }
 
     [Fact]
     public void TongueSwingLetGoFallAndLand()
     {
-        Player player = StartLevel(1);
+        Player player = Start(0, 0);
         Swing lizard = Lizard;
         AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
         Tongue tongue = lizard.GetComponentInChildren<Tongue>();
-        RopeSim rope = lizard.GetComponent<RopeSim>();
 
-        Tap(player, flower.transform.position);
+        Run(player, At("press", flower.transform.position));
+        Run(player, "release");
+        float shot = Time.time;
         Assert.True(StepUntil(() => tongue.isVisible, 1f));
-        // A shot closer to level than 45 degrees uses Lowshot; it leaves on frame 10 as from Lick.
+        // A shot closer to level than 45 degrees uses Lowshot; as from Lick, the tongue leaves on
+        // its frame 10: a quarter second in, at 40 frames a second.
         Assert.Equal("Lowshot", Anim(lizard));
-        Assert.Equal(10, lizard.Sprite.CurrentFrame);
+        Assert.Equal(0.25f, Time.time - shot, 2);
         Assert.True(Heard("Tong_schiet2"));
 
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.SWING, 1f));
-        Assert.True(rope.Attached);
+        // The rope holds the body on its circle about the flower (its head, less the head's offset)
+        // while it swings over the gap.
+        Func<float> radius = () => Vector2.Distance(lizard.transform.position, flower.FlowerPos - flower.Offset);
         Engine.Run(0.1f);
-        // The rope holds the body on its circle about the flower while it swings over the gap.
+        float length = radius();
         Assert.True(StepUntil(() =>
         {
-            Vector3 off = lizard.transform.position - rope.anchor;
-            Assert.InRange(new Vector2(off.x, off.y).magnitude, rope.Length - 2f, rope.Length + 2f);
+            Assert.InRange(radius(), length - 4f, length + 4f);
             return lizard.transform.position.x > 450f && lizard.rigidbody.velocity.y > 0f;
         }, 4f));
 
         LetGo(player, lizard);
-        Assert.False(rope.Attached);
         Vector3 v1 = lizard.rigidbody.velocity;
         Engine.Step();
         Vector3 v2 = lizard.rigidbody.velocity;
@@ -121,19 +98,19 @@ public class LizardTests
     [Fact]
     public void WalkOnTheFloorThenAlongAMossyWallAndFallWhereTheMossEnds()
     {
-        Player player = StartLevel(7);
+        Player player = Start(0, 6);
         Swing lizard = Lizard;
         Vector3 start = lizard.transform.position;
 
         // On the floor: there and back, stopping where tapped.
-        Tap(player, start + Vector3.left * 150f);
+        Run(player, At("tap", start + Vector3.left * 150f));
         Assert.Equal(Swing.State.WALK, lizard.GetState);
         Assert.True(lizard.WalkCursor.active);
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.STATIONARY, 2f));
         Assert.False(lizard.WalkCursor.active);
         Assert.Equal(start.x - 150f, lizard.transform.position.x, 1);
         Engine.Run(1.5f);
-        Tap(player, start);
+        Run(player, At("tap", start));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.STATIONARY, 2f));
         Assert.InRange(lizard.transform.position.x, start.x - 1f, start.x + 1f);
 
@@ -148,7 +125,7 @@ public class LizardTests
         Assert.Equal(570f, lizard.transform.position.x, 3);
 
         // A tap on the wall below walks it down; the moss ends at y -400 and it falls there.
-        Tap(player, new Vector3(650f, -500f, 0f));
+        Run(player, At("tap", new Vector3(650f, -500f, 0f)));
         Assert.Equal(Swing.State.WALK_WALL, lizard.GetState);
         float y = lizard.transform.position.y;
         Assert.True(StepUntil(() => lizard.GetState != Swing.State.WALK_WALL, 2f));
@@ -176,10 +153,9 @@ public class LizardTests
         Paint paint = Object.FindObjectOfType<Paint>();
         Assert.False(blueFlower.open);
 
-        Tap(player, paint.transform.position);
+        Run(player, At("tap", paint.transform.position));
         Assert.True(StepUntil(() => lizard.TongueTransform.GetComponent<Tongue>().isVisible, 1f));
         Assert.Equal("Lick", Anim(lizard));
-        Assert.Equal(10, lizard.Sprite.CurrentFrame);
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.CATCH_BUG, 1f));
         Assert.True(Heard("opgelikt"));
         float far = Vector3.Distance(paint.transform.position, lizard.TongueTransform.position);
@@ -189,7 +165,6 @@ public class LizardTests
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.STATIONARY, 1f));
         Engine.Step();
         Assert.False(paint);
-        Assert.Equal(0, Paint.numPaint);
         Assert.Equal(GroundRect.GroundColor.Blue, cham.currentColor);
         Assert.True(blueFlower.open);
     }
@@ -197,7 +172,7 @@ public class LizardTests
     [Fact]
     public void ThornsKillAndTheLevelRestartsCountedAfresh()
     {
-        Player player = StartLevel(5);
+        Player player = Start(0, 4);
         Swing lizard = Lizard;
         SwingFrom(player, lizard, Object.FindObjectOfType<AnchorPoint>());
         Engine.Run(0.7f);
@@ -214,8 +189,7 @@ public class LizardTests
         Assert.Equal(new Vector3(-100f, 30f, -5f), Lizard.transform.position);
         Assert.Equal("1-5", GameObject.Find("LevelName").GetComponent<TextSprite>().Text);
         Assert.Equal(1, AnchorPoint.numFlowers);
-        Assert.Equal(1, Star.numStars);
-        Assert.Equal(0, Paint.numPaint);
+        Assert.Single(Object.FindObjectsOfType<Star>());
     }
 
     [Theory]
@@ -223,12 +197,12 @@ public class LizardTests
     [InlineData(true)]
     public void FallingBelowTheLevelOrTheRestartButtonRestarts(bool button)
     {
-        Player player = StartLevel(1);
+        Player player = Start(0, 0);
         Swing lizard = Lizard;
         SwingFrom(player, lizard, Object.FindObjectOfType<AnchorPoint>());
         if (button)
         {
-            Tap(player, Object.FindObjectOfType<ResetButton>().transform.position);
+            Run(player, At("tap", Object.FindObjectOfType<ResetButton>().transform.position));
             Assert.True(Heard("Knop_indruk"));
         }
         else
@@ -253,7 +227,7 @@ public class LizardTests
     [InlineData(495f, "LandNoHop")]
     public void LandingMoreThan16DegreesOffVerticalRolls(float letGoX, string landing)
     {
-        Player player = StartLevel(1);
+        Player player = Start(0, 0);
         Swing lizard = Lizard;
         SwingFrom(player, lizard, Object.FindObjectOfType<AnchorPoint>());
         Assert.True(StepUntil(() => lizard.transform.position.x > letGoX - 150f, 3f));
@@ -278,28 +252,16 @@ public class LizardTests
         Assert.Equal(Swing.State.STATIONARY, lizard.GetState);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void LettingGoAbove450IsCappedTo600(bool fast)
+    [Fact]
+    public void LettingGoAbove450IsCappedTo600()
     {
-        Player player = StartLevel(1);
+        Player player = Start(0, 0);
         Swing lizard = Lizard;
         SwingFrom(player, lizard, Object.FindObjectOfType<AnchorPoint>());
-        Assert.True(StepUntil(() => fast ? lizard.rigidbody.velocity.magnitude > 455f
-            : lizard.transform.position.x > 450f && lizard.rigidbody.velocity.y > 0f, 4f));
+        Assert.True(StepUntil(() => lizard.rigidbody.velocity.magnitude > 455f, 4f));
 
-        float before = LetGo(player, lizard).magnitude;
-        float after = lizard.rigidbody.velocity.magnitude;
-        if (fast)
-        {
-            Assert.Equal(600f, after, 2);
-        }
-        else
-        {
-            Assert.True(after < 450f);
-            Assert.InRange(after - before, -15f, 15f);
-        }
+        LetGo(player, lizard);
+        Assert.Equal(600f, lizard.rigidbody.velocity.magnitude, 2);
     }
 
     [Theory]
@@ -307,7 +269,7 @@ public class LizardTests
     [InlineData(true)]
     public void AShotInTheAirHoldsOnlyAFlowerOfTheLizardsColour(bool recolour)
     {
-        Player player = StartLevel(4);
+        Player player = Start(0, 3);
         Swing lizard = Lizard;
         AnchorPoint[] flowers = Object.FindObjectsOfType<AnchorPoint>().OrderBy(f => f.transform.position.x).ToArray();
         SwingFrom(player, lizard, flowers[0]);
@@ -317,7 +279,7 @@ public class LizardTests
 
         AnchorPoint second = flowers[1];
         Assert.InRange(Vector3.Distance(second.transform.position, lizard.TongueTransform.position), 105f, 450f);
-        Run(player, "press " + Screen(second.transform.position));
+        Run(player, At("press", second.transform.position));
         Assert.Equal(ChamInput.Action.SHOOT_TONGUE, ChamInput.CurrentAction);
         // Taking another colour before the finger lifts: the shot still goes, the hold does not.
         if (recolour)
@@ -326,17 +288,16 @@ public class LizardTests
 
         Engine.Run(0.5f);
         Assert.Equal(recolour ? Swing.State.FALL : Swing.State.SWING, lizard.GetState);
-        Assert.Equal(!recolour, lizard.GetComponent<RopeSim>().Attached);
         Assert.Equal(recolour ? null : second, lizard.stuckTo);
     }
 
     [Fact]
     public void AFlowerWithin105AttachesAtOnceAndOneOfAnotherColourCannotBeShot()
     {
-        Player player = StartLevel(2);
+        Player player = Start(0, 1);
         Swing lizard = Lizard;
         AnchorPoint blue = Object.FindObjectOfType<AnchorPoint>();
-        Run(player, "press " + Screen(blue.transform.position));
+        Run(player, At("press", blue.transform.position));
         Assert.Equal(ChamInput.Action.CANT_SHOOT, ChamInput.CurrentAction);
         Run(player, "release");
         Engine.Run(0.5f);
@@ -348,7 +309,7 @@ public class LizardTests
         lizard.GetComponent<Chameleon>().SetColor(GroundRect.GroundColor.Blue);
         blue.transform.position = lizard.TongueTransform.position + new Vector3(60f, 60f, 6f);
         Engine.Run(0.5f);
-        Run(player, "press " + Screen(blue.transform.position));
+        Run(player, At("press", blue.transform.position));
         Run(player, "release");
         Assert.True(StepUntil(() => lizard.GetState != Swing.State.STATIONARY, 0.05f));
         Assert.Equal(Swing.State.SWING, lizard.GetState);

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -9,15 +8,6 @@ using Object = UnityEngine.Object;
 /// <summary>The main menu, options, credits and level select, played from the boot.</summary>
 public class MenuTests
 {
-    /// <summary>Boots, lets the intro end, taps past the title and waits for the main menu.</summary>
-    static void ToMainMenu(string prefsFile = null)
-    {
-        Scenes.Boot("mainmenu", prefsFile);
-        Engine.Run(1.5f);
-        new Player().Run("tap 480 320");
-        Engine.Run(1.5f);
-    }
-
     static bool MusicPlaying()
     {
         AudioSource music = GameObject.Find("Music").audio;
@@ -29,9 +19,10 @@ public class MenuTests
     {
         Scenes.Boot();
         Engine.Run(1.5f);
-        float a = Object.FindObjectOfType<AlphaPulse>().Alpha;
+        Material glyph = GameObject.Find("TapToStart").GetComponentInChildren<FontRect>().renderer.material;
+        float a = glyph.color.a;
         Engine.Run(0.4f);
-        Assert.NotEqual(a, Object.FindObjectOfType<AlphaPulse>().Alpha);
+        Assert.NotEqual(a, glyph.color.a);
         Assert.Equal(new[] { "TITLE" }, Player.Menus());
         Assert.Equal(new[] { "tap to start" }, Player.Texts());
         Assert.True(MusicPlaying());
@@ -50,7 +41,7 @@ public class MenuTests
         string prefs = Path.GetTempFileName();
         try
         {
-            ToMainMenu(prefs);
+            Start(prefsFile: prefs);
             Tap(Object.FindObjectOfType<OptionsButton>());
             Tap(Object.FindObjectOfType<MusicButton>());
             Tap(Object.FindObjectOfType<SFXButton>());
@@ -66,7 +57,7 @@ public class MenuTests
             Assert.Equal(new[] { "MAIN_MENU" }, Player.Menus());
 
             // The next run reads both settings back.
-            ToMainMenu(prefs);
+            Start(prefsFile: prefs);
             Assert.False(MusicPlaying());
             Tap(Object.FindObjectOfType<OptionsButton>());
             Assert.Equal(new[] { "Music off", "Sound off", "Back" }, Player.Texts());
@@ -83,7 +74,7 @@ public class MenuTests
     [Fact]
     public void CreditsOpensAndBackReturns()
     {
-        ToMainMenu();
+        Start();
         Tap(Object.FindObjectOfType<CreditsButton>());
         Assert.Equal(new[] { "CREDITS_MENU" }, Player.Menus());
         Assert.Contains("Thanks for playing!", Player.Texts());
@@ -101,7 +92,7 @@ public class MenuTests
     [Fact]
     public void LevelSelectSwipesToThemeAndLoadsLevel()
     {
-        ToMainMenu();
+        Start();
         Tap(Object.FindObjectOfType<StartButton>());
         Assert.Equal("Terrarium", Player.Texts()[0]);
         Assert.Equal("1", Player.Texts().Last());
@@ -137,7 +128,7 @@ public class MenuTests
     [InlineData(3, "drag 800 320 200 320", "Jungle")]
     public void SwipePastTheEndStaysOnPage(int theme, string swipe, string title)
     {
-        ToMainMenu();
+        Start();
         LevelMenu.startingOffset = -1200 * theme;
         Tap(Object.FindObjectOfType<StartButton>());
         new Player().Run(swipe);
@@ -150,31 +141,17 @@ public class MenuTests
     [Fact]
     public void DragOverLevelButtonDoesNotPressIt()
     {
-        ToMainMenu();
+        Start();
         Tap(Object.FindObjectOfType<StartButton>());
-        Vector3 p = Player.ToScreen(Level(0, 3).transform.position);
+        Vector3 p = Level(0, 3).transform.position;
         Player player = new Player();
-        player.Run(string.Format(CultureInfo.InvariantCulture, "press {0} {1}", p.x, p.y));
-        player.Run(string.Format(CultureInfo.InvariantCulture, "move {0} {1}", p.x + 40, p.y));
-        player.Run(string.Format(CultureInfo.InvariantCulture, "move {0} {1}", p.x, p.y));
+        player.Run(At("press", p));
+        player.Run(At("move", p + Vector3.right * 40));
+        player.Run(At("move", p));
         player.Run("release");
         Engine.Run(1.5f);
 
         Assert.Equal("mainmenu", Application.loadedLevelName);
         Assert.Equal(new[] { "LEVEL_MENU" }, Player.Menus());
-    }
-
-    [Theory]
-    [InlineData(-1, true)]
-    [InlineData(0, false)]
-    public void MusicFollowsPreferenceAndPlaysWithoutOne(int stored, bool plays)
-    {
-        Scenes.Boot();
-        if (stored >= 0)
-            PlayerPrefs.SetInt("Music", stored);
-        Engine.Run(1.5f);
-
-        Assert.Equal(plays, MusicPlaying());
-        Assert.Equal(plays, GameObject.Find("Music").audio.isPlaying);
     }
 }

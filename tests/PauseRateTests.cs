@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -11,15 +10,6 @@ public class PauseRateTests
 {
     const string V = "1.23";
 
-    /// <summary>Boots level 1-1 and taps past its overview: the camera is back on the lizard.</summary>
-    static void StartLevel()
-    {
-        Scenes.BootLevel(0, 0);
-        Engine.Run(3);
-        new Player().Run("tap 480 320");
-        Engine.Run(2);
-    }
-
     static AudioSource Music()
     {
         return GameObject.Find("Music").audio;
@@ -28,7 +18,7 @@ public class PauseRateTests
     [Fact]
     public void PauseFreezesLizardAndMusicAndContinueGivesThemBack()
     {
-        StartLevel();
+        Start(0, 0);
         Tap(Object.FindObjectOfType<AnchorPoint>(), 1.2f);
         Swing lizard = Object.FindObjectOfType<Swing>();
         Assert.Equal(Swing.State.SWING, lizard.GetState);
@@ -55,13 +45,12 @@ public class PauseRateTests
     [InlineData(typeof(QuitButton), "mainmenu", "Start", "MAIN_MENU")]
     public void PauseMenuButtonsLeaveTheLevel(System.Type button, string scene, string text, string menu)
     {
-        StartLevel();
+        Start(0, 0);
         Assert.True(Camera.main.orthographicSize < 250);
         Tap(Object.FindObjectOfType<MenuButton>());
         HudElement[] buttons = Object.FindObjectOfType<OptionsMenuInGame>().GetComponentsInChildren<HudElement>();
         Assert.Equal(4, buttons.Length);
-        foreach (HudElement e in buttons)
-            OnScreen(e);
+        Assert.All(buttons, e => Assert.True(OnScreen(e.transform.position)));
 
         Tap((Component)Object.FindObjectOfType(button));
         Engine.Run(2);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -15,22 +14,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class SpecialPiecesTests
 {
-    static Player StartLevel(int level, int theme = 0)
-    {
-        Scenes.BootLevel(theme, level - 1);
-        Player player = new Player();
-        Engine.Run(1f);
-        player.Run("tap 480 320");
-        Engine.Run(1.5f);
-        return player;
-    }
-
-    static string At(string command, Vector3 world)
-    {
-        Vector3 s = Player.ToScreen(world);
-        return string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", command, s.x, s.y);
-    }
-
     static IEnumerable<T> All<T>() where T : Object
     {
         return Object.FindObjectsOfType(typeof(T)).Cast<T>();
@@ -49,7 +32,7 @@ public class SpecialPiecesTests
     [Fact]
     public void Job10_FlingCannonHidesTheLizardShowsTheAimAndLaunchesIt()
     {
-        Player player = StartLevel(11);
+        Player player = Start(0, 10);
         Swing lizard = Object.FindObjectOfType<Swing>();
         AnchorPoint cannon = Object.FindObjectOfType<AnchorPoint>();
         Vector3 mouth = cannon.transform.position;
@@ -91,7 +74,7 @@ public class SpecialPiecesTests
     [Fact]
     public void Job11_WindFunnelLiftsTheLizardToHoverOnTopWhereTheTongueShoots()
     {
-        Player player = StartLevel(8);
+        Player player = Start(0, 7);
         Swing lizard = Object.FindObjectOfType<Swing>();
         WindFunnel funnel = Object.FindObjectOfType<WindFunnel>();
         player.Run(At("tap", new Vector3(funnel.transform.position.x, 0, 0)));
@@ -113,7 +96,7 @@ public class SpecialPiecesTests
     [Fact]
     public void Job20_TutorialLevelArrowBobsTextsFadeAndTheTriggerTextAppears()
     {
-        Player player = StartLevel(1);
+        Player player = Start(0, 0);
         Swing lizard = Object.FindObjectOfType<Swing>();
         EnableOnTrigger trigger = Object.FindObjectOfType<EnableOnTrigger>();
         TextSprite bugText = trigger.GetComponent<TextSprite>();
@@ -143,7 +126,7 @@ public class SpecialPiecesTests
     [Fact]
     public void LotusSpinsWithTheSwingAndSpeedsItUp()
     {
-        Player player = StartLevel(10);
+        Player player = Start(0, 9);
         Swing lizard = Object.FindObjectOfType<Swing>();
         AnchorPoint lotus = Object.FindObjectOfType<AnchorPoint>();
         RopeSim rope = lizard.GetComponent<RopeSim>();
@@ -174,7 +157,7 @@ public class SpecialPiecesTests
     [InlineData(13, true)]
     public void DriftingFlowersCarryTheLizardAndDropIt(int level, bool rises)
     {
-        Player player = StartLevel(level);
+        Player player = Start(0, level - 1);
         Swing lizard = Object.FindObjectOfType<Swing>();
         AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
         CameraFollow cam = Object.FindObjectOfType<CameraFollow>();
@@ -205,7 +188,7 @@ public class SpecialPiecesTests
     [Fact]
     public void FleshEaterGrabsItsColourPullsItInAndEatsIt()
     {
-        Player player = StartLevel(9);
+        Player player = Start(0, 8);
         Swing lizard = Object.FindObjectOfType<Swing>();
         Vector3 start = lizard.transform.position;
         AnchorPoint eater = Flower(true);
@@ -230,7 +213,7 @@ public class SpecialPiecesTests
     [Fact]
     public void FleshEaterOfAnotherColourDimsItsRingAndLeavesTheLizard()
     {
-        Player player = StartLevel(9);
+        Player player = Start(0, 8);
         Swing lizard = Object.FindObjectOfType<Swing>();
         Chameleon cham = lizard.GetComponent<Chameleon>();
         AnchorPoint eater = Flower(true);
@@ -249,7 +232,7 @@ public class SpecialPiecesTests
     [Fact]
     public void WindFunnelBuildsItsPartsAndStalksReachTheGround()
     {
-        StartLevel(8);
+        Start(0, 7);
         WindFunnel funnel = Object.FindObjectOfType<WindFunnel>();
         Vector3 centre = funnel.transform.position;
         List<Transform> parts = funnel.transform.Cast<Transform>().ToList();
@@ -278,7 +261,7 @@ public class SpecialPiecesTests
     [Fact]
     public void EnableOnTriggerWithIgnoreOnceActsOnTheSecondEntry()
     {
-        StartLevel(1);
+        Start(0, 0);
         EnableOnTrigger trigger = Object.FindObjectOfType<EnableOnTrigger>();
         trigger.ignoreOnce = true;
         Renderer[] glyphs = trigger.GetComponentsInChildren<Renderer>();
@@ -318,7 +301,7 @@ public class SpecialPiecesTests
     [Fact]
     public void TutorialArrowBobsAlongItsUpAndBushesFoldScaleIntoSize()
     {
-        StartLevel(1);
+        Start(0, 0);
         TutorialArrow arrow = Object.FindObjectOfType<TutorialArrow>();
         List<Vector3> seen = new List<Vector3>();
         for (int i = 0; i < 90; i++)
@@ -349,15 +332,17 @@ public class SpecialPiecesTests
         Assert.True(StepUntil(() => Object.FindObjectOfType<SwingBall>() != null, 1f));
         SwingBall ball = Object.FindObjectOfType<SwingBall>();
         float length = ball.anchorOffset.magnitude;
-        Vector3 pivot = ball.transform.position - MathUtils.RotateZ(Vector3.down, ball.Angle) * length;
+        // Placed upright below its pivot, the ball turns with its swing.
+        Func<float> angle = () => Mathf.DeltaAngle(0f, ball.transform.eulerAngles.z);
+        Vector3 pivot = ball.transform.position - MathUtils.RotateZ(Vector3.down, angle()) * length;
         List<float> angles = new List<float>();
         for (int i = 0; i < 240; i++)
         {
             Engine.Step();
             Vector3 d = ball.transform.position - pivot;
             Assert.InRange(new Vector2(d.x, d.y).magnitude, length - 0.5f, length + 0.5f);
-            Assert.Equal(0f, Mathf.DeltaAngle(ball.transform.eulerAngles.z, ball.Angle), 1);
-            angles.Add(ball.Angle);
+            Assert.Equal(0f, Mathf.DeltaAngle(MathUtils.AbsoluteAngleBetween(Vector3.down, d), angle()), 1);
+            angles.Add(angle());
         }
         Assert.InRange(angles.Max(), ball.amplitude - 1f, ball.amplitude);
         Assert.InRange(angles.Min(), -ball.amplitude, -ball.amplitude + 1f);

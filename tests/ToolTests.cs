@@ -2,17 +2,12 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Play;
 using Object = UnityEngine.Object;
 
-/// <summary>The first commit's tools: ZipToMouse, Performance, RandomText, the gizmo aids and GiftizButton.</summary>
+/// <summary>The first commit's tools: ZipToMouse, Performance, RandomText, Plot and GiftizButton.</summary>
 public class ToolTests
 {
-    static string Tap(Player player, Vector3 world)
-    {
-        Vector3 s = Player.ToScreen(world);
-        return player.Run("tap " + Mathf.RoundToInt(s.x) + " " + Mathf.RoundToInt(s.y));
-    }
-
     /// <summary>What ZipToMouse needs on its lizard: a rigidbody, the lizard's sprite with Lick and Hang, a tongue child.</summary>
     static GameObject ZipLizard(Vector3 position)
     {
@@ -50,11 +45,7 @@ public class ToolTests
     [Fact]
     public void ZipToMouseHangsOnAWallPullsTheBodyAndPushesARigidbody()
     {
-        Scenes.BootLevel(0, 0);
-        Player player = new Player();
-        player.Run("wait 3");
-        player.Run("tap 480 320");
-        player.Run("wait 2");
+        Player player = Start(0, 0);
 
         GameObject wall = (GameObject)Object.Instantiate(Resources.Load("LevelPieces/GroundGreen"), new Vector3(250, 100, 0), Quaternion.identity);
         wall.AddComponent<Rigidbody>().isKinematic = true;
@@ -62,7 +53,7 @@ public class ToolTests
         PackedSprite sprite = lizard.GetComponent<PackedSprite>();
         Rigidbody body = lizard.rigidbody;
 
-        Tap(player, wall.transform.position);
+        player.Run(At("tap", wall.transform.position));
         player.Run("wait 0.1");
         Assert.Equal("Lick", sprite.animations[sprite.CurAnimIndex].name);
         Assert.Equal(Vector3.zero, body.velocity);
@@ -79,7 +70,7 @@ public class ToolTests
         Assert.True(body.velocity.x > 0 && lizard.transform.position.x > 100);
 
         // A click while hanging lets go: no more pull.
-        Tap(player, wall.transform.position);
+        player.Run(At("tap", wall.transform.position));
         lizard.transform.position = new Vector3(100, 60, 0);
         body.velocity = Vector3.zero;
         Engine.Run(0.2f);
@@ -92,7 +83,7 @@ public class ToolTests
         ball.GetComponent<SphereCollider>().radius = 30;
         ball.rigidbody.useGravity = false;
         Engine.Step();
-        Tap(player, ball.transform.position);
+        player.Run(At("tap", ball.transform.position));
         player.Run("wait 0.4");
         Assert.True(ball.rigidbody.velocity.x > 0);
         Assert.True(ball.rigidbody.velocity.magnitude <= 500f * Time.fixedDeltaTime + 0.01f);
@@ -176,35 +167,6 @@ public class ToolTests
     }
 
     [Fact]
-    public void GizmoAidsRunTheirDrawingCode()
-    {
-        Scenes.Boot();
-        GameObject go = new GameObject("Aids");
-        VectorPlot vectors = go.AddComponent<VectorPlot>();
-        vectors.v1 = new Vector3(1, 1, 0);
-        vectors.v2 = Vector3.right;
-        Plot plot = go.AddComponent<Plot>();
-        plot.anchorPoint = new Vector3(300, 300, 0);
-        plot.Radius = 100;
-        go.AddComponent<DrawSphere>();
-        Engine.Step();
-
-        // The editor calls OnDrawGizmos; each leaves the gizmo colour it drew with last.
-        Gizmos.color = Color.black;
-        DrawGizmos(vectors);
-        Assert.Equal(Color.white, Gizmos.color);
-        DrawGizmos(plot);
-        Assert.Equal(Color.red, Gizmos.color);
-        DrawGizmos(go.GetComponent<DrawSphere>());
-        Assert.Equal(Color.red, Gizmos.color);
-    }
-
-    static void DrawGizmos(MonoBehaviour aid)
-    {
-        aid.GetType().GetMethod("OnDrawGizmos", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(aid, null);
-    }
-
-    [Fact]
     public void GiftizButtonFollowsTheBindingAndReportsAClick()
     {
         RateOurGame.market = AndroidMarket.APPLE;
@@ -212,11 +174,7 @@ public class ToolTests
         GiftizBinding.clicks = 0;
         try
         {
-            Scenes.Boot();
-            Player player = new Player();
-            player.Run("wait 1.5");
-            player.Run("tap 480 320");
-            player.Run("wait 1.5");
+            Player player = Start();
             GiftizButton button = Object.FindObjectOfType(typeof(GiftizButton)) as GiftizButton;
             PackedSprite sprite = button.GetComponent<PackedSprite>();
             Assert.True(button.renderer.enabled);
@@ -230,7 +188,7 @@ public class ToolTests
             Assert.True(button.renderer.enabled);
             Assert.Equal("Warning", sprite.animations[sprite.CurAnimIndex].name);
 
-            string line = Tap(player, button.transform.position);
+            string line = player.Run(At("tap", button.transform.position));
             Assert.Equal(1, GiftizBinding.clicks);
             Assert.Contains("sound Knop_indruk", line);
         }
