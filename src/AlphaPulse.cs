@@ -21,14 +21,6 @@ public class AlphaPulse : MonoBehaviour
 
     TextSprite textSprite;
 
-    /// <summary>
-    /// The alpha applied this frame.
-    /// </summary>
-    public float Alpha
-    {
-        get { return alpha; }
-    }
-
     void Awake()
     {
         if (rends == null)

@@ -112,7 +112,7 @@ public static class Objective
     /// The score screen's total: 1000 a star, 100 a flower that is not a lotus, and a time bonus of
     /// up to 2000 that reaches zero at 60 seconds, added up in the same order.
     /// </summary>
-    public static int Score(int starCount, int flowerCount, float time)
+    static int Score(int starCount, int flowerCount, float time)
     {
         float total = 0;
         total += starCount * 1000;

@@ -37,16 +37,6 @@ public class RopeSim : MonoBehaviour
 	private Transform mTransform;
 	private Rigidbody body;
 	
-	public bool Attached
-	{
-		get { return attached; }
-	}
-	
-	public float Length
-	{
-		get { return ropeLength; }
-	}
-	
 	void Awake()
 	{
 		mTransform = transform;

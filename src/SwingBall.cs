@@ -47,7 +47,7 @@ public class SwingBall : MonoBehaviour
 	/// The angle from straight down, in degrees, at this moment of the swing. A ball placed to the
 	/// side starts there at rest; one placed below its pivot starts there at full speed.
 	/// </summary>
-	public float Angle
+	private float Angle
 	{
 		get
 		{

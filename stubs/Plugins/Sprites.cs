@@ -176,12 +176,6 @@ public class PackedSprite : SpriteBase
 		get { return curAnimIndex; }
 	}
 
-	/// <summary>Frame shown of the current animation.</summary>
-	public int CurrentFrame
-	{
-		get { return curFrame; }
-	}
-
 	/// <summary>True while an animation is running.</summary>
 	public bool IsAnimating()
 	{
