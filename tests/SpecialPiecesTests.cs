@@ -126,10 +126,12 @@ public class SpecialPiecesTests
     [Fact]
     public void LotusSpinsWithTheSwingAndSpeedsItUp()
     {
-        Player player = Start(0, 9);
+        // Level 16: the paint makes the lizard the lotus's colour first.
+        Player player = Start(0, 15);
         Swing lizard = Object.FindObjectOfType<Swing>();
         AnchorPoint lotus = Object.FindObjectOfType<AnchorPoint>();
         RopeSim rope = lizard.GetComponent<RopeSim>();
+        Tap(Object.FindObjectOfType<Paint>(), 2f);
         player.Run(At("tap", lotus.transform.position));
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.SWING, 1f));
         Assert.True(rope.accelerateSwing);
@@ -138,12 +140,13 @@ public class SpecialPiecesTests
         for (int i = 0; i < 120; i++)
         {
             Engine.Step();
+            // It stays open, and so spinning, for the whole swing.
+            Assert.True(lotus.open, "closed after " + i + " frames");
             float now = lotus.Flower.transform.eulerAngles.z;
             turned += Mathf.DeltaAngle(last, now);
             last = now;
             fastest = Mathf.Max(fastest, lizard.rigidbody.velocity.magnitude);
         }
-        Assert.True(lotus.open);
         Assert.Equal(Swing.State.SWING, lizard.GetState);
         // A plain swing from this rope reaches about 450; the lotus pushes it well past that.
         Assert.True(fastest > 700f, "fastest " + fastest);
