@@ -150,14 +150,13 @@ public class GoalTests
     {
         string prefs = Path.Combine(Path.GetTempPath(), "goal-tests-" + Guid.NewGuid() + ".prefs");
         Chameleon.colorChanges = 0;
-        GameCenterBinding.reported.Clear();
         try
         {
             PlayLevelTwo(prefs);
             // The green ground taken at the start and the blue paint.
             Assert.Equal(2, Chameleon.colorChanges);
             Assert.Equal(2, P31Prefs.getInt("ColorChanges" + GameCenterBinding.playerAlias()));
-            Assert.Contains(GameCenterBinding.reported, a => a.id == "YOUR_ACHIEVEMENT_PREFIX.ColorChanges" && Math.Abs(a.percent - 2) < 0.01f);
+            Assert.Contains("achievement YOUR_ACHIEVEMENT_PREFIX.ColorChanges 2", log);
 
             // The next start, on blue ground, goes on from the stored count.
             Chameleon.colorChanges = 0;
@@ -177,7 +176,7 @@ public class GoalTests
         Scenes.BootLevel(0, 0);
         Engine.Run(3);
         Chameleon cham = Find<Chameleon>(c => true);
-        GameCenterBinding.reported.Clear();
+        Engine.Events.Clear();
         Chameleon.colorChanges = 99;
         Swing.funnelTimer = 90;
         Swing.funnelAchievementChanged = true;
@@ -190,8 +189,8 @@ public class GoalTests
         Assert.False(Chameleon.colorAchievementChanged);
         Assert.Equal(100, P31Prefs.getInt("ColorChanges"));
         Assert.Equal(90f, P31Prefs.getFloat("Funnel"));
-        Assert.Equal(new[] { "YOUR_ACHIEVEMENT_PREFIX.ColorChanges 100 banner", "YOUR_ACHIEVEMENT_PREFIX.Funnel 100 banner" },
-            GameCenterBinding.reported.Select(a => a.ToString()));
+        Assert.Equal(new[] { "achievement YOUR_ACHIEVEMENT_PREFIX.ColorChanges 100", "achievement YOUR_ACHIEVEMENT_PREFIX.Funnel 100" },
+            Engine.Events.Where(e => e.StartsWith("achievement ")));
     }
 
     [Fact]
