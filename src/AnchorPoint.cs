@@ -444,6 +444,7 @@ public class AnchorPoint : MonoBehaviour
     private float cannotEatTimer = 0;
 
     private static Transform playerTransform = null;
+    private bool exitSubscribed = false;
     private void Update()
     {
         if (OptionsMenuInGame.Paused)
@@ -458,10 +459,14 @@ public class AnchorPoint : MonoBehaviour
                 playerTransform = player.transform;
                 playerRopeSim = player.GetComponent<RopeSim>();
                 playerSwing = player.GetComponent<Swing>();
-
-                if (playerSwing && FleshEating)
-                    playerSwing.exitedFunnel += PlayerExitedFunnel;
             }
+        }
+
+        // Each flesh eater subscribes once, whichever anchor found the player.
+        if (playerSwing && FleshEating && !exitSubscribed)
+        {
+            playerSwing.exitedFunnel += PlayerExitedFunnel;
+            exitSubscribed = true;
         }
 
         if (playerSwing && playerSwing.stuckTo == this)

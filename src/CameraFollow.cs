@@ -102,8 +102,7 @@ public class CameraFollow : MonoBehaviour {
 		reset = false;
 		instance = this;
 		// The loop runs to priorities inclusive, so points holds priorities + 1 buckets (0..7);
-		// bucket 7 exists for moss, funnels and thorns, while the clearing loops elsewhere stop at
-		// priorities - 1.
+		// bucket 7 exists for moss, funnels and thorns.
 		for (int i = 0; i <= priorities; i++){
 			points.Add(new List<Vector3>());	
 		}
@@ -373,9 +372,8 @@ public class CameraFollow : MonoBehaviour {
 		if (ZoomedToMax || StartUp)
 			return;
 		
-		// Clears buckets 0..6 only; bucket 7 is cleared in NextTarget, so here it can carry
-		// entries from earlier calls.
-		for (int i = 0;i < priorities;i++){
+		// Clears every bucket, 0..7, so no call carries entries from an earlier one.
+		for (int i = 0;i <= priorities;i++){
 			if (points[i] != null)
 				points[i].Clear();	
 		}
@@ -645,7 +643,7 @@ public class CameraFollow : MonoBehaviour {
 		if (ZoomedToMax || StartUp)
 			return;
 		
-		for (int i = 0;i < priorities;i++){
+		for (int i = 0;i <= priorities;i++){
 			if (points[i] != null)
 				points[i].Clear();	
 		}
@@ -820,7 +818,7 @@ public class CameraFollow : MonoBehaviour {
 		if (Time.frameCount % 2 != 0)
 			return;
 		
-		for (int i = 0;i < priorities;i++){
+		for (int i = 0;i <= priorities;i++){
 			if (points[i] != null)
 				points[i].Clear();	
 		}

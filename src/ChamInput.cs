@@ -359,7 +359,7 @@ public class ChamInput : MonoBehaviour
 					cursorPosition = mousePosition;
 					currentAction = Action.WALK;
 					walkPosition = cursorPosition;
-					if(player.UpDirection == Vector3.up)
+					if(player.UpDirection == Vector3.up || player.UpDirection == -Vector3.up)
 					{
 						walkPosition.y = player.transform.position.y;
 					}

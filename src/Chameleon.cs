@@ -218,7 +218,7 @@ public class Chameleon : MonoBehaviour {
 		go.AddComponent("MeshRenderer");
 		MeshFilter mf = go.GetComponent(typeof(MeshFilter)) as MeshFilter;
 	
-		m.bounds.SetMinMax(new Vector3(-10000, -10000, -10000), new Vector3(10000, 10000, 10000));
+		m.bounds = new Bounds(Vector3.zero, new Vector3(20000, 20000, 20000));
 		mf.mesh = m;
 		MeshRenderer mr = go.GetComponent(typeof(MeshRenderer)) as MeshRenderer;
 		mr.bounds.SetMinMax(new Vector3(-10000, -10000, -10000), new Vector3(10000, 10000, 10000));
@@ -290,6 +290,12 @@ public class Chameleon : MonoBehaviour {
 	
 	internal void SetColor(GroundRect.GroundColor color)
 	{
+		// Taking the colour already shown is no change: no event and no count.
+		if(color == currentColor)
+		{
+			return;
+		}
+		
 		switch (color)
 		{
 			case GroundRect.GroundColor.Blue :

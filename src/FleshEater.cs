@@ -210,7 +210,8 @@ public class FleshEater : MonoBehaviour {
 	void Update()
 	{
 		// go exists only if Init ran with a radius sprite object set.
-		go.transform.Rotate(0, 0, Time.deltaTime * 5);
+		if (go)
+			go.transform.Rotate(0, 0, Time.deltaTime * 5);
 	}
 	
 	public void Open()

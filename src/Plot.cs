@@ -87,19 +87,6 @@ public class Plot : MonoBehaviour
 		
 		Vector3 midPoint=Vector3.zero;
 
-		// midPoint is still zero here, so A points from launch toward the world origin, not toward
-		// the tangent point.
-		Vector3 A = (midPoint - launchPosition).normalized;
-		
-		if(anchorPoint.x > launchPosition.x)
-		{
-			A=MathUtils.RotateZ(A,-90);
-		}
-		else
-		{
-			A=MathUtils.RotateZ(A,90);
-		}
-		
 		float angle2 = MathUtils.AbsoluteAngleBetween(Vector3.right,launchPosition - anchorPoint);
 		
 		// Acos needs Radius no greater than the launch-to-anchor distance, otherwise it yields NaN
@@ -118,6 +105,18 @@ public class Plot : MonoBehaviour
 		midPoint = anchorPoint + 
 			MathUtils.RotateZ(Vector3.right,angle2) * Radius;
 		
+		// The bulge runs across the line from launch to the tangent point.
+		Vector3 A = (midPoint - launchPosition).normalized;
+		
+		if(anchorPoint.x > launchPosition.x)
+		{
+			A=MathUtils.RotateZ(A,-90);
+		}
+		else
+		{
+			A=MathUtils.RotateZ(A,90);
+		}
+		
 		// Position follows t squared, so motion starts slow; the bulge is 10% of the horizontal
 		// span and is zero at both t = 0 and t = 1.
 		result = launchPosition + ((midPoint - launchPosition) * t*t )+ Mathf.Sin(Mathf.PI * t*t)*A*Mathf.Abs((launchPosition.x - midPoint.x))*0.1f;
@@ -128,8 +127,7 @@ public class Plot : MonoBehaviour
 	
 	
 	/// <summary>
-	/// Analytic derivative of function1 with respect to t, drawn as the tangent line; here A is
-	/// built from the real midPoint, unlike function1.
+	/// Analytic derivative of function1 with respect to t, drawn as the tangent line.
 	/// </summary>
 	Vector3 function1Deriv(float t)
 	{
@@ -312,10 +310,10 @@ public class Plot : MonoBehaviour
 		end.x = anchorPoint.x;
 		
 		
-		// The true derivative of t squared is 2t; this gives half of it.
-		result.x = (end.x-launchPosition.x)*t;
+		// The derivative of t squared is 2t.
+		result.x = 2*(end.x-launchPosition.x)*t;
 		
-		result.y = (end.y-launchPosition.y)*t;
+		result.y = 2*(end.y-launchPosition.y)*t;
 		
 		return result;
 	}

@@ -162,8 +162,7 @@ public class RenderableLine : MonoBehaviour
 		Vector3 newLocalPos = newPos;
 		newLocalPos.z = transform.position.z;
 		
-		// Subtracts newPos itself; newLocalPos is not used.
-		Base.localPosition = baseLocalPosition - newPos;
+		Base.localPosition = baseLocalPosition - newLocalPos;
 	}
 
 	void LateUpdate()
@@ -205,9 +204,8 @@ public class RenderableLine : MonoBehaviour
 			uv = new Vector2[verticeAmount];
 			normals = new Vector3[verticeAmount];
 			colors = new Color[verticeAmount];
-			// polyAmount rows of two vertices give polyAmount - 1 quads; with one row this is zero
-			// and no triangles are drawn. The extra two vertices are never filled.
-			triangles = new int[(polyAmount-1)*2*3];
+			// polyAmount + 1 rows of two vertices give polyAmount quads.
+			triangles = new int[polyAmount*2*3];
 			
 			previousPolys = polyAmount;
 		}
@@ -272,7 +270,7 @@ public class RenderableLine : MonoBehaviour
 		}
 		
 		//fill vertices, uv, colors, normals
-		for (int i = 0; i < polyAmount; i++)
+		for (int i = 0; i <= polyAmount; i++)
 		{
 			#region vertices
 			Vector3 vertLeft = botLeftPos + vertLeftStep* i;
@@ -300,8 +298,8 @@ public class RenderableLine : MonoBehaviour
 			if(shouldSlack)
 			{
 				
-				// With polyAmount 1 this divides by zero; it only works with at least two rows.
-				float invIter1 = i*(1f/(polyAmount-1));
+				// Runs from 0 at the first row to 1 at the last.
+				float invIter1 = i*(1f/polyAmount);
 				
 				float yOffsetFloat = Mathf.Lerp(0,slackDenominator*MathUtils.Cosh((invIter1*2-1)/slackDenominator)-slackNumerator,slackTimer);
 				vertLeft.y += yOffsetFloat*slackPower;

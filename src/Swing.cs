@@ -1112,7 +1112,7 @@ public class Swing : MonoBehaviour, IPausable
                 
                 // Drift below 10 units/s is zeroed unless rolling. A launched tongue also freezes
                 // sideways motion.
-                if((velocity.x < 10f && this.chamSprite.CurAnimIndex != 12) || this.launched)
+                if((Mathf.Abs(velocity.x) < 10f && this.chamSprite.CurAnimIndex != 12) || this.launched)
                 {
                     velocity.x = 0f;
                     this.rigidbody.velocity = velocity;
@@ -1366,7 +1366,7 @@ public class Swing : MonoBehaviour, IPausable
                     this.fallTimer = 0f;
                     this.yelled = false;
                     this.sittingOn = buildMask;
-                    AudioManager.Play(this.audio, AudioManager.SFX.GROND_PLOF, Mathf.Clamp01(-this.rigidbody.velocity.y/1000f));
+                    AudioManager.Play(this.audio, AudioManager.SFX.GROND_PLOF, Mathf.Clamp01(this.rigidbody.velocity.y/1000f));
                     this.Stationary(-Vector3.up);
                     break;
                 }
@@ -1741,11 +1741,13 @@ public class Swing : MonoBehaviour, IPausable
             }
             else
             {
+                // A search that had already reached the limit when this frame began has missed.
+                float searchedDist = this.checkDist;
                 if (this.checkDist < MAX_DIST*2f)
                 {
                     this.checkDist = Mathf.Clamp(this.checkDist + Time.deltaTime * this.SPEED, this.checkDist, this.MAX_DIST*2f);
                 }
-                if (this.checkDist <= MAX_DIST*2f)
+                if (searchedDist < MAX_DIST*2f)
                 {
                     Debug.DrawLine(this.tongueTransform.position, this.tongue.Tip.position);
                     Vector3 offsetVec = this.tongue.Tip.position;
@@ -2521,6 +2523,7 @@ public class Swing : MonoBehaviour, IPausable
     public void OnResume()
     {
         this.rigidbody.velocity = this.oldVelocity;
+        this.oldVelocity = Vector3.zero;
     }
     
     public void Register()

@@ -101,19 +101,19 @@ public class ZipToMouse : MonoBehaviour
 		//if the tongue is launched and we don't have an anchor yet
 		if(launched && anchor == null)
 		{
-			//increase the ray length based on the speed
-			checkDist += Time.deltaTime * SPEED;
+			//increase the ray length based on the speed, up to the max distance
+			float searchedDist = checkDist;
+			checkDist = Mathf.Min(checkDist + Time.deltaTime * SPEED, MAX_DIST);
 
-			//if we're still under the max distance
-			if(checkDist < MAX_DIST)
+			//if we weren't at the max distance yet
+			if(searchedDist < MAX_DIST)
 			{
 				//draw the ray
 				Debug.DrawLine(tongueTransform.position, tongueTransform.position + launchDir.normalized * checkDist);
 
 				//do the raycast
 				RaycastHit hit;
-				// At 60 fps the first frame reaches about 333 units and the second passes 450, so
-				// typically only one ray is cast.
+				// At 60 fps the first frame reaches about 333 units and the second the full 450.
 				if (Physics.Raycast(tongueTransform.position, launchDir.normalized, out hit, checkDist))
 				{
 					//if we've hit a wall

@@ -73,6 +73,24 @@ public class CameraTests
     }
 
     /// <summary>
+    /// 1-7: moss and thorns within 787 of the lizard's start are framed; walked 550 to the left
+    /// they are out of range, and the view takes the flower alone, below the 400 cap.
+    /// </summary>
+    [Fact]
+    public void WalkingAwayFromMossAndThornsLeavesThemOutOfTheView()
+    {
+        Player player = Start(0, 6);
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        player.Run(At("tap", lizard.transform.position + Vector3.left * 300));
+        Engine.Run(2);
+        player.Run(At("tap", lizard.transform.position + Vector3.left * 250));
+        Engine.Run(4);
+        Assert.True(lizard.transform.position.x < -640);
+        Assert.InRange(Camera.main.orthographicSize, 340f, 360f);
+        Assert.True(OnScreen(Object.FindObjectOfType<AnchorPoint>().transform.position));
+    }
+
+    /// <summary>
     /// A bug (priority 4) on one side and a star (priority 1) on the other need more than the
     /// largest zoom: the bug is dropped and the view takes the star and the flower at full zoom.
     /// </summary>

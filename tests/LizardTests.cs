@@ -63,6 +63,8 @@ public class LizardTests
         Run(player, "release");
         float shot = Time.time;
         Assert.True(StepUntil(() => tongue.isVisible, 1f));
+        // Its strip runs from the mouth right up to the tip.
+        Assert.Equal(tongue.Tip.localPosition.y, tongue.GetComponent<MeshFilter>().mesh.vertices.Max(v => v.y), 1);
         // A shot closer to level than 45 degrees uses Lowshot; as from Lick, the tongue leaves on
         // its frame 10: a quarter second in, at 40 frames a second.
         Assert.Equal("Lowshot", Anim(lizard));
@@ -289,6 +291,25 @@ public class LizardTests
         Engine.Run(0.5f);
         Assert.Equal(recolour ? Swing.State.FALL : Swing.State.SWING, lizard.GetState);
         Assert.Equal(recolour ? null : second, lizard.stuckTo);
+    }
+
+    /// <summary>A shot whose flower turns to another colour before the tongue leaves misses; the next one still goes.</summary>
+    [Fact]
+    public void AMissedShotLetsTheNextOneGo()
+    {
+        Player player = Start(0, 0);
+        Swing lizard = Lizard;
+        Chameleon cham = lizard.GetComponent<Chameleon>();
+        AnchorPoint flower = Object.FindObjectOfType<AnchorPoint>();
+        Run(player, At("press", flower.transform.position));
+        cham.SetColor(GroundRect.GroundColor.Blue);
+        Run(player, "release");
+        Engine.Run(1f);
+        Assert.Equal(Swing.State.STATIONARY, lizard.GetState);
+
+        cham.SetColor(GroundRect.GroundColor.Green);
+        Engine.Run(1f);
+        SwingFrom(player, lizard, flower);
     }
 
     [Fact]

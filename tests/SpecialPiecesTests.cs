@@ -213,6 +213,27 @@ public class SpecialPiecesTests
         Assert.Equal(start, Object.FindObjectOfType<Swing>().transform.position);
     }
 
+    /// <summary>
+    /// 1-18 has a plain flower before its flesh eater. The eater, moved 218 above where the funnel
+    /// ends, out of its 150 reach but within 250, grabs the lizard once it drops from the top.
+    /// </summary>
+    [Fact]
+    public void FleshEaterGrabsALizardLeavingAFunnelNearIt()
+    {
+        Player player = Start(0, 17);
+        Swing lizard = Object.FindObjectOfType<Swing>();
+        AnchorPoint eater = Flower(true);
+        eater.transform.position = new Vector3(200, 960, 0);
+        player.Run(At("tap", new Vector3(Object.FindObjectOfType<WindFunnel>().transform.position.x, 0, 0)));
+        Assert.True(StepUntil(() => lizard.GetState == Swing.State.FUNNEL_TOP, 8f));
+
+        player.Run(At("tap", Flower(false).transform.position));
+        Assert.True(StepUntil(() => lizard.GetState == Swing.State.SWING, 2f));
+        Engine.Run(0.15f);
+        player.Run("tap 100 100");
+        Assert.True(StepUntil(() => lizard.stuckTo == eater, 1f));
+    }
+
     [Fact]
     public void FleshEaterOfAnotherColourDimsItsRingAndLeavesTheLizard()
     {

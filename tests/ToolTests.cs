@@ -88,6 +88,15 @@ public class ToolTests
         Assert.True(ball.rigidbody.velocity.x > 0);
         Assert.True(ball.rigidbody.velocity.magnitude <= 500f * Time.fixedDeltaTime + 0.01f);
         Assert.Equal(Vector3.zero, body.velocity);
+
+        // A wall 370 away, past the first frame's 333 of tongue, is still reached within 450.
+        Object.Destroy(ball);
+        wall = (GameObject)Object.Instantiate(Resources.Load("LevelPieces/GroundGreen"), new Vector3(530, 60, 0), Quaternion.identity);
+        wall.AddComponent<Rigidbody>().isKinematic = true;
+        Engine.Run(0.5f);
+        player.Run(At("tap", wall.transform.position));
+        player.Run("wait 0.5");
+        Assert.Equal("Hang", sprite.animations[sprite.CurAnimIndex].name);
         Assert.True(Engine.Errors.Count == 0, string.Join("\n", Engine.Errors));
     }
 
@@ -156,14 +165,20 @@ public class ToolTests
         Vector3 start = (Vector3)marker.GetValue(plot);
         Assert.True(start.magnitude < 5);
         Vector3 end = start;
+        var path = new System.Collections.Generic.List<Vector3>();
         for (int i = 0; i < 45 && (end - plot.anchorPoint).magnitude > 101; i++)
         {
             Engine.Step();
             end = (Vector3)marker.GetValue(plot);
+            path.Add(end);
         }
         // The path ends where a line from the launch touches the circle about the anchor.
         Assert.Equal(100f, (end - plot.anchorPoint).magnitude, 0);
         Assert.Equal(0f, Vector3.Dot((end - plot.launchPosition).normalized, (end - plot.anchorPoint).normalized), 2);
+        // On the way it bulges to the right of that line by a tenth of its width.
+        Vector3 chord = (end - plot.launchPosition).normalized;
+        Vector3 right = new Vector3(chord.y, -chord.x, 0);
+        Assert.Equal(0.1f * Mathf.Abs(end.x - plot.launchPosition.x), path.Max(p => Vector3.Dot(p - plot.launchPosition, right)), 0);
     }
 
     [Fact]
