@@ -131,6 +131,7 @@ public class AudioManager : MonoBehaviour {
 		
 		// A volume of -1 picks the default from Volumes.
 		singleton.audio.volume = (volume == -1)? Volumes[(int)soundIndex] : volume;
+		singleton.audio.pitch = 1;
 		singleton.audio.loop = false;
 		singleton.audio.clip = singleton.soundArray[(int)soundIndex];
 		// All these overloads share the manager's single AudioSource, so a new sound cuts off the
@@ -143,7 +144,7 @@ public class AudioManager : MonoBehaviour {
 			break;
 		default:
 			singleton.playing[(int)soundIndex] = true;
-			singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * -0.5f;
+			singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * 0.5f;
 			break;
 		}
 	}
@@ -159,6 +160,7 @@ public class AudioManager : MonoBehaviour {
 			singleton.soundArray[(int)soundIndex] = Resources.Load(soundList[(int)soundIndex]) as AudioClip;
 		
 		singleton.audio.volume = Volumes[(int)soundIndex];
+		singleton.audio.pitch = 1;
 		singleton.audio.loop = false;
 		singleton.audio.clip = singleton.soundArray[(int)soundIndex];
 		singleton.audio.Play();
@@ -169,7 +171,7 @@ public class AudioManager : MonoBehaviour {
 			break;
 		default:
 			singleton.playing[(int)soundIndex] = true;
-			singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * -0.5f;
+			singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * 0.5f;
 			break;
 		}
 	}
@@ -188,7 +190,7 @@ public class AudioManager : MonoBehaviour {
 		audio.Play();
 		
 		singleton.playing[(int)soundIndex] = true;
-		singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * -0.5f;
+		singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * 0.5f;
 	}
 	
 	public static void Play(AudioSource audio, SFX soundIndex)
@@ -233,7 +235,7 @@ public class AudioManager : MonoBehaviour {
 			break;
 		default:
 			singleton.playing[(int)soundIndex] = true;
-			singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * -0.5f;
+			singleton.playTime[(int)soundIndex] = singleton.soundArray[(int)soundIndex].length * 0.5f;
 			break;
 		}
 	}

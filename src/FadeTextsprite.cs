@@ -8,11 +8,11 @@ public class FadeTextsprite : MonoBehaviour {
 	
 	Color c = Color.white;
 	
-	static float START_TIME = 0;
+	float START_TIME = 0;
 	
 	void Start()
 	{
-		// START_TIME is static, so every instance shares the delay of whichever started last.
+		// Each instance keeps its own starting delay for Reset.
 		START_TIME = time;
 		ts = GetComponent<TextSprite>();
 	}

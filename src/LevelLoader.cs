@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Loads level text files from Resources, builds each listed piece and steps through the four
@@ -198,7 +199,8 @@ public class LevelLoader : MonoBehaviour {
 	    
 	    next = true;
 	    // alreadyLoading is set in ClearAndLoad and cleared in DoneLoading, so a second NextLevel
-	    // call during the transition or load is ignored.
+	    // call during the load is ignored; during the transition ClearAndLoad stays subscribed once.
+	    MenuTransition.Instance.transition -= ClearAndLoad;
 	    MenuTransition.Instance.transition += ClearAndLoad;
 	    MenuTransition.Instance.Close(1);
 	}
@@ -222,7 +224,8 @@ public class LevelLoader : MonoBehaviour {
 	public static void Reset()
 	{
 	    // Unlike NextLevel, this does not set next or check alreadyLoading, so Startup reloads the
-	    // current level.
+	    // current level. A second call during the transition subscribes nothing more.
+	    MenuTransition.Instance.transition -= ClearAndLoad;
 	    MenuTransition.Instance.transition += ClearAndLoad;	
 	    MenuTransition.Instance.Close(1);
 	}
@@ -298,16 +301,16 @@ public class LevelLoader : MonoBehaviour {
 		
 			
 			GameObject levelObject = (GameObject)Instantiate(Resources.Load("LevelPieces/"+objInfo[infoIndex++]),
-															new Vector3(float.Parse(objInfo[infoIndex++]), 
-																		float.Parse(objInfo[infoIndex++]), 
-																		float.Parse(objInfo[infoIndex++])), 
-															Quaternion.Euler(float.Parse(objInfo[infoIndex++]), 
-																			float.Parse(objInfo[infoIndex++]), 
-																			float.Parse(objInfo[infoIndex++])));
+															new Vector3(float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture), 
+																		float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture), 
+																		float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture)), 
+															Quaternion.Euler(float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture), 
+																			float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture), 
+																			float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture)));
 														 
-			levelObject.transform.localScale = new Vector3(float.Parse(objInfo[infoIndex++]), 
-																		float.Parse(objInfo[infoIndex++]), 
-																		float.Parse(objInfo[infoIndex++]));
+			levelObject.transform.localScale = new Vector3(float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture), 
+																		float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture), 
+																		float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture));
 										
 
 			// All component blocks share one field cursor, so their order here is the order of
@@ -315,14 +318,14 @@ public class LevelLoader : MonoBehaviour {
 			if(objInfo[0] == "Camera")
 			{
 				CameraFollow camFollow = levelObject.GetComponent<CameraFollow>();
-				camFollow.XMIN = float.Parse(objInfo[infoIndex++]);
-				camFollow.XMAX = float.Parse(objInfo[infoIndex++]);
-				camFollow.YMIN = float.Parse(objInfo[infoIndex++]);
-				camFollow.YMAX = float.Parse(objInfo[infoIndex++]);
-				camFollow.xViewMin = float.Parse(objInfo[infoIndex++]);
-				camFollow.xViewMax = float.Parse(objInfo[infoIndex++]);
-				camFollow.yViewMin = float.Parse(objInfo[infoIndex++]);
-                camFollow.yViewMax = float.Parse(objInfo[infoIndex++]);
+				camFollow.XMIN = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				camFollow.XMAX = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				camFollow.YMIN = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				camFollow.YMAX = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				camFollow.xViewMin = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				camFollow.xViewMax = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				camFollow.yViewMin = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+                camFollow.yViewMax = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
                 
                 // Each infoIndex < Length check makes the fields after it optional. Fields without
                 // a check are required.
@@ -331,12 +334,12 @@ public class LevelLoader : MonoBehaviour {
 			}
 			
 			if(levelObject.GetComponent<Parralax>() != null && infoIndex < objInfo.Length)
-				levelObject.GetComponent<Parralax>().parralaxModifier = float.Parse(objInfo[infoIndex++]);
+				levelObject.GetComponent<Parralax>().parralaxModifier = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
 			
 			if(levelObject.GetComponent<SwingBall>() != null && infoIndex < objInfo.Length)
-				levelObject.GetComponent<SwingBall>().anchorOffset = new Vector3(float.Parse(objInfo[infoIndex++]),
-																				float.Parse(objInfo[infoIndex++]),
-																				float.Parse(objInfo[infoIndex++]));
+				levelObject.GetComponent<SwingBall>().anchorOffset = new Vector3(float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture),
+																				float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture),
+																				float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture));
 																			
 																			
 		    if(levelObject.GetComponent<TextSprite>() != null)
@@ -345,28 +348,28 @@ public class LevelLoader : MonoBehaviour {
 				levelObject.GetComponent<TextSprite>().Text = objInfo[infoIndex++];
 				levelObject.GetComponent<TextSprite>().Center = (int.Parse(objInfo[infoIndex++]) != 0);
 				if(infoIndex < objInfo.Length)
-					levelObject.GetComponent<TextSprite>().Scale = float.Parse(objInfo[infoIndex++]);
+					levelObject.GetComponent<TextSprite>().Scale = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
 			}
 			
 			if(levelObject.GetComponent<TutorialArrow>() != null)
 			{
-				levelObject.GetComponent<TutorialArrow>().distance = float.Parse(objInfo[infoIndex++]);
-				levelObject.GetComponent<TutorialArrow>().speed = float.Parse(objInfo[infoIndex++]);
+				levelObject.GetComponent<TutorialArrow>().distance = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				levelObject.GetComponent<TutorialArrow>().speed = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
 			}
 			
 			if(levelObject.GetComponent<EnableOnTrigger>() != null)
 			{
 				BoxCollider tBox = levelObject.GetComponent<BoxCollider>();
 				Vector3 tVector;
-				tVector.x = float.Parse(objInfo[infoIndex++]);
-				tVector.y = float.Parse(objInfo[infoIndex++]);
-				tVector.z = float.Parse(objInfo[infoIndex++]);
+				tVector.x = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				tVector.y = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				tVector.z = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
 				tBox.size = tVector;
 				
 				Vector3 tCenter;
-				tCenter.x = float.Parse(objInfo[infoIndex++]);
-				tCenter.y = float.Parse(objInfo[infoIndex++]);
-				tCenter.z = float.Parse(objInfo[infoIndex++]);
+				tCenter.x = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				tCenter.y = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
+				tCenter.z = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);
 				tBox.center = tCenter;
 				
 				
@@ -385,7 +388,7 @@ public class LevelLoader : MonoBehaviour {
 				levelObject.GetComponent<AnchorPoint>().FleshEating = int.Parse(objInfo[infoIndex++]) == 1;
 				if(infoIndex < objInfo.Length)
 				{
-					levelObject.GetComponent<AnchorPoint>().distance = float.Parse(objInfo[infoIndex++]);		
+					levelObject.GetComponent<AnchorPoint>().distance = float.Parse(objInfo[infoIndex++], CultureInfo.InvariantCulture);		
 					if(infoIndex < objInfo.Length)
 						levelObject.GetComponent<AnchorPoint>().LookingRight = int.Parse(objInfo[infoIndex++]) == 1;
 				}

@@ -206,8 +206,8 @@ public class MainMenu : Menu
     }
 
     /// <summary>
-    /// Does nothing while the intro plays. After that, sign-in and the rating prompt run once per
-    /// process because authenticatedPlayed is static.
+    /// Does nothing while the intro plays. After that, sign-in runs once per process because
+    /// authenticatedPlayed is static; a queued rating prompt shows on whichever visit finds it.
     /// </summary>
     protected override void UpdateFunction()
     {
@@ -223,15 +223,15 @@ public class MainMenu : Menu
             }
 
             authenticatedPlayed = true;
+        }
 
-            if (ShowRatingAfterGame)
-            {
+        if (ShowRatingAfterGame)
+        {
 
-                // Cleared before asking, so the rating prompt appears at most once per finished
-                // game.
-                ShowRatingAfterGame = false;
-                RateOurGame.Singleton.Ask(true);
-            }
+            // Cleared before asking, so the rating prompt appears at most once per finished
+            // game.
+            ShowRatingAfterGame = false;
+            RateOurGame.Singleton.Ask(true);
         }
 
         // GOING FROM SPLASH TO MENU ON TAP

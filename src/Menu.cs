@@ -132,9 +132,8 @@ public class Menu : MonoBehaviour
 
             pagedot.transform.parent = transform;
 
-            // Dots sit 60 apart, but the start offset uses 15 per page. Example with 3 pages: dots
-            // at x = -45, 15, 75.
-            Vector3 localpos = new Vector3(-PAGE_COUNT * 0.5f * 30 + 60 * i, -350, -50);
+            // Dots sit 60 apart, centred. Example with 3 pages: dots at x = -60, 0, 60.
+            Vector3 localpos = new Vector3(-(PAGE_COUNT - 1) * 0.5f * 60 + 60 * i, -350, -50);
 
             pagedot.transform.localPosition = localpos;
 
@@ -438,14 +437,16 @@ public class Menu : MonoBehaviour
 
             if (pageDots != null)
             {
+                // Dots are children of the scaled menu, so undoing the menu's offset from the
+                // camera, in the menu's scale, keeps them fixed on screen while the pages scroll.
+                Vector3 fromCamera = (transform.position - Camera.main.transform.position) / scaleRatio;
+                fromCamera.z = transform.position.z;
                 for (int i = 0; i < pageDots.Length; ++i)
                 {
-                    // Dots are children of the scaled menu, so subtracting the menu's world
-                    // position keeps them fixed on screen while the pages scroll.
-                    pageDots[i].localPosition = pageDotPositions[i] - transform.position;
+                    pageDots[i].localPosition = pageDotPositions[i] - fromCamera;
                 }
 
-                pageSprite.transform.localPosition = pageDotPositions[selectedPageDot] - transform.position + Vector3.up * 25 + Vector3.right * 3;
+                pageSprite.transform.localPosition = pageDotPositions[selectedPageDot] - fromCamera + Vector3.up * 25 + Vector3.right * 3;
             }
         }
     }

@@ -30,11 +30,11 @@ public class Performance : MonoBehaviour
 	{
 		Object[] objects = Resources.FindObjectsOfTypeAll(typeof(Material));
 		materialCount = objects.Length;
-	    // FindObjectsOfType only sees loaded, active objects, while the Resources call above also
-	    // counts hidden and unloaded-scene assets, so the two counts are not directly comparable.
-	    Object[] meshes = GameObject.FindObjectsOfType(typeof(Mesh));
+	    // Meshes are assets, which only the Resources call finds; the game object count takes the
+	    // loaded, active game objects alone.
+	    Object[] meshes = Resources.FindObjectsOfTypeAll(typeof(Mesh));
 		textureCount = Resources.FindObjectsOfTypeAll(typeof(Texture2D)).Length;
-		gameobjectCount =  GameObject.FindObjectsOfType(typeof(Object)).Length;
+		gameobjectCount =  GameObject.FindObjectsOfType(typeof(GameObject)).Length;
 		meshCount = meshes.Length;
 	}
 	

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -56,17 +57,22 @@ public class LevelLoadTests
 
     /// <summary>
     /// The optional fields (camera theme, parallax modifier, swing ball pivot, text scale, flesh
-    /// eater with reach and facing) are applied when the line has them.
+    /// eater with reach and facing) are applied when the line has them, on a phone whose language
+    /// writes decimals with a comma too.
     /// </summary>
-    [Fact]
-    public void OptionalFieldsApply()
+    [Theory]
+    [InlineData("en-US")]
+    [InlineData("de-DE")]
+    public void OptionalFieldsApply(string culture)
     {
         string text = string.Format(Level, ";1", ";0.5", ";0;200;0", ";2", ";1;150;1");
         string resources = Path.Combine(Path.GetTempPath(), "levelload-" + Guid.NewGuid().ToString("N"));
         Copy(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
         File.WriteAllText(Path.Combine(resources, "Levels", "terrarium_level_1.txt"), text);
+        CultureInfo phone = CultureInfo.CurrentCulture;
         try
         {
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
             Engine.ResourcesPath = resources;
             Scenes.BootLevel(0, 0);
             Engine.Run(1);
@@ -85,6 +91,7 @@ public class LevelLoadTests
         }
         finally
         {
+            CultureInfo.CurrentCulture = phone;
             Engine.ResourcesPath = null;
             Directory.Delete(resources, true);
         }

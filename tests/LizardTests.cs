@@ -194,20 +194,17 @@ public class LizardTests
         Assert.Single(Object.FindObjectsOfType<Star>());
     }
 
+    /// <summary>Falling, the Restart button, or both before the level closes: the level is built once again.</summary>
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void FallingBelowTheLevelOrTheRestartButtonRestarts(bool button)
+    [InlineData(true, false)]
+    [InlineData(false, true)]
+    [InlineData(true, true)]
+    public void FallingBelowTheLevelOrTheRestartButtonRestarts(bool fall, bool button)
     {
         Player player = Start(0, 0);
         Swing lizard = Lizard;
         SwingFrom(player, lizard, Object.FindObjectOfType<AnchorPoint>());
-        if (button)
-        {
-            Run(player, At("tap", Object.FindObjectOfType<ResetButton>().transform.position));
-            Assert.True(Heard("Knop_indruk"));
-        }
-        else
+        if (fall)
         {
             Assert.True(StepUntil(() => lizard.transform.position.x > 50f, 2f));
             LetGo(player, lizard);
@@ -215,12 +212,19 @@ public class LizardTests
             Engine.Step();
             Assert.True(Heard("Voice_fall"));
         }
+        if (button)
+        {
+            Engine.Run(fall ? 0.6f : 0f);
+            Run(player, At("tap", Object.FindObjectOfType<ResetButton>().transform.position));
+            Assert.True(Heard("Knop_indruk"));
+        }
         Assert.Equal(0, AnchorPoint.numFlowers);
 
         Assert.True(StepUntil(() => !lizard && Lizard, 4f));
         Engine.Run(0.5f);
         Assert.Equal(Swing.State.STATIONARY, Lizard.GetState);
         Assert.Equal(1, AnchorPoint.numFlowers);
+        Assert.Single(Object.FindObjectsOfType<Swing>());
         Assert.Equal("1-1", GameObject.Find("LevelName").GetComponent<TextSprite>().Text);
     }
 
