@@ -75,7 +75,10 @@ public class AnchorPoint : MonoBehaviour
     void Start()
     {
         if(FleshEating)
+        {
             Chameleon.singleton.changedColor += ChameleonChangedColor;
+            Chameleon.singleton.GetComponent<Swing>().exitedFunnel += PlayerExitedFunnel;
+        }
 
         if (type != AnchorType.LOTUS)
             numFlowers++;
@@ -444,7 +447,6 @@ public class AnchorPoint : MonoBehaviour
     private float cannotEatTimer = 0;
 
     private static Transform playerTransform = null;
-    private bool exitSubscribed = false;
     private void Update()
     {
         if (OptionsMenuInGame.Paused)
@@ -460,13 +462,6 @@ public class AnchorPoint : MonoBehaviour
                 playerRopeSim = player.GetComponent<RopeSim>();
                 playerSwing = player.GetComponent<Swing>();
             }
-        }
-
-        // Each flesh eater subscribes once, whichever anchor found the player.
-        if (playerSwing && FleshEating && !exitSubscribed)
-        {
-            playerSwing.exitedFunnel += PlayerExitedFunnel;
-            exitSubscribed = true;
         }
 
         if (playerSwing && playerSwing.stuckTo == this)
