@@ -719,7 +719,7 @@ public class Swing : MonoBehaviour, IPausable
             break;
         case State.WALK_WALL:
             this.walkCursor.transform.position = this.walkCursorTarget + this.wallWalkUpDir * Mathf.Abs(Mathf.Cos(Time.time * 6.28f) * 20f);
-            updatePosition = this.transform.position + this.walkDirection * Time.deltaTime * 300f;
+            updatePosition = this.transform.position + this.walkDirection * Time.deltaTime * WALK_SPEED;
             float distTemp;
             
             // On ceilings (up = down) walking runs along x, so the distance is measured on x. On
@@ -809,7 +809,7 @@ public class Swing : MonoBehaviour, IPausable
             }
             else
             {
-                updatePosition = this.transform.position + walkDirection * Time.deltaTime * 300f;
+                updatePosition = this.transform.position + walkDirection * Time.deltaTime * WALK_SPEED;
                 distTemp = this.walkTarget.x - updatePosition.x;
                 
                 if (ChamInput.MouseReleased && !HudManager.MenuActive && !this.cameraFollowing.ZoomedToMax)
