@@ -410,8 +410,8 @@ public class Chameleon : MonoBehaviour {
 		float h = HSV.x * 6.0f;
 		int i = (int)h;
 		float f = HSV.z * (1 - HSV.y);
-		float q = HSV.z * (1 - HSV.y * (h - (float)Mathf.Floor(h)));
-		float t = HSV.z * (1 - HSV.y * (1 - (h - (float)Mathf.Floor(h))));
+		float q = HSV.z * (1 - HSV.y * (h - Mathf.Floor(h)));
+		float t = HSV.z * (1 - HSV.y * (1 - (h - Mathf.Floor(h))));
 	
 		switch(i)
 		{

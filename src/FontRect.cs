@@ -87,9 +87,9 @@ public class FontRect : MonoBehaviour
 		
 		// The quad measures 64 units scaled by localScale and ScaleRatio, centred on the
 		// transform; InverseTransformPoint then brings the corners back into local space.
-		Vector3 half_right_vector = (float)width * transform.localScale.x * ScaleRatio
+		Vector3 half_right_vector = width * transform.localScale.x * ScaleRatio
 									* 0.5F *Vector3.right;
-		Vector3 half_up_vector = (float)height * transform.localScale.y * ScaleRatio
+		Vector3 half_up_vector = height * transform.localScale.y * ScaleRatio
                                      * 0.5F * Vector3.up;
 		Vector3[] new_verts = new Vector3[]
         {

@@ -477,7 +477,7 @@ public class Swing : MonoBehaviour, IPausable
     {
         this.iState = State.AWAIT_LAUNCH;
         this.autoAttachTo = null;
-        ((SpriteBase) this.chamSprite).gameObject.SetActiveRecursively(false);
+        this.chamSprite.gameObject.SetActiveRecursively(false);
         this.tongue.Hide();
         this.stuckTo.ActivateCannon();
         this.launchVelocity = this.rigidbody.velocity;
@@ -495,7 +495,7 @@ public class Swing : MonoBehaviour, IPausable
         offsetVec.z = this.transform.position.z;
         Vector3 direction = (offsetVec - this.transform.position).normalized;
         this.rigidbody.velocity = direction * launchVelocity.magnitude;
-        ((SpriteBase) this.chamSprite).gameObject.SetActiveRecursively(true);
+        this.chamSprite.gameObject.SetActiveRecursively(true);
         this.chamSprite.PlayAnim("Jump");
         this.tongue.Show();
         this.iState = State.FALL;
@@ -511,7 +511,7 @@ public class Swing : MonoBehaviour, IPausable
     {
         if(this.iState == State.STATIONARY)
         {
-            if((bool) this.sittingOn)
+            if(this.sittingOn)
             {
                 this.sittingOn.Departed();
             }
@@ -594,7 +594,7 @@ public class Swing : MonoBehaviour, IPausable
             this.ShootTongue(true);
             this.airShotNextFrame = false;
             this.autoAttach = true;
-            this.autoAttachTo = (AnchorPoint) ChamInput.AnchorHit;
+            this.autoAttachTo = ChamInput.AnchorHit;
         }
         if(this.iState != Swing.State.SWING && this.tongue.ShouldSlack)
         {
@@ -908,7 +908,7 @@ public class Swing : MonoBehaviour, IPausable
                 {
                     if(Physics.Raycast(this.transform.position, Vector3.right*(this.rigidbody.velocity.x < 0 ? -1 : 1), out collisionInfo, 32.5f, 1 << 8))
                     {
-                        GroundRect buildMask = collisionInfo.collider.GetComponent<GroundRect>() as GroundRect;
+                        GroundRect buildMask = collisionInfo.collider.GetComponent<GroundRect>();
                         if(buildMask)
                         {
                             AudioManager.Play(this.audio, AudioManager.SFX.GROND_PLOF);
@@ -1034,7 +1034,7 @@ public class Swing : MonoBehaviour, IPausable
                         {
                             this.anchorType = ChamInput.AnchorHit.type;
                             this.anchorToAttachTo = ChamInput.AnchorHit;
-                            if(Vector3.Distance(((Component) ChamInput.AnchorHit).transform.position, this.tongueTransform.position) < 105f)
+                            if(Vector3.Distance(ChamInput.AnchorHit.transform.position, this.tongueTransform.position) < 105f)
                             {
                                 this.AttachToAnchor(this.anchorToAttachTo);
                                 break;
@@ -1168,7 +1168,7 @@ public class Swing : MonoBehaviour, IPausable
                     // flowers, 750*0.875 = 656.25 for DOWN and UP.
                     updatePosition = SideLatch(1f) - (this.transform.position - this.tongueTransform.position);
                     this.rigidbody.velocity = SideLatchDerivative(1f).normalized*850f*0.875f;
-                    ((SpriteBase) this.chamSprite).gameObject.SetActiveRecursively(false);
+                    this.chamSprite.gameObject.SetActiveRecursively(false);
                     this.tongue.Hide();
                     this.Die();
                 }
@@ -1199,7 +1199,7 @@ public class Swing : MonoBehaviour, IPausable
                 }
                 // stuckTo may already have been cleared by ReleaseTongue in the UP branch. The
                 // check skips Hit in that case.
-                if((bool) this.stuckTo)
+                if(this.stuckTo)
                 {
                     this.stuckTo.Hit(this.rigidbody.velocity);
                 }
@@ -1236,7 +1236,7 @@ public class Swing : MonoBehaviour, IPausable
             // eaters instead stop sideways and hold the lizard off the wall.
             if(Physics.Raycast(this.transform.position, Vector3.right*(this.rigidbody.velocity.x < 0 ? -1 : 1), out this.collisionInfo, 32.5f, 1 << 8))
             {
-                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>() as GroundRect;
+                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
                 if(buildMask)
                 {
                     if(Mathf.Abs(this.rigidbody.velocity.x) > 1f && this.stuckTo.moveSideWays < 0)
@@ -1276,7 +1276,7 @@ public class Swing : MonoBehaviour, IPausable
             }
             else if(Physics.Raycast(this.transform.position, Vector3.up*(this.rigidbody.velocity.y < 0 ? -1 : 1), out this.collisionInfo, 32.5f, 1 << 8))
             {
-                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>() as GroundRect;
+                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
                 if(buildMask && this.InMoss(this.collisionInfo.normal))
                 {
                     this.ropeScript.Disable();
@@ -1346,7 +1346,7 @@ public class Swing : MonoBehaviour, IPausable
                 // below. Landing only counts while descending with no tongue out.
                 if(Physics.Raycast(this.transform.position + Vector3.up*32.5f, -Vector3.up, out this.collisionInfo, 65f, 1 << 8))
                 {
-                    GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>() as GroundRect;
+                    GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
                     if(buildMask)
                     {
                         this.fallTimer = 0f;
@@ -1360,7 +1360,7 @@ public class Swing : MonoBehaviour, IPausable
             }
             else if(this.rigidbody.velocity.y > 0f && !this.launched && this.InMoss(-Vector3.up) && Physics.Raycast(this.transform.position - Vector3.up*32.5f, Vector3.up, out this.collisionInfo, 65f, 1 << 8))
             {
-                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>() as GroundRect;
+                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
                 if(buildMask)
                 {
                     this.fallTimer = 0f;
@@ -1377,7 +1377,7 @@ public class Swing : MonoBehaviour, IPausable
                 // Moss on the far side allows a wall stick, otherwise horizontal speed is killed.
                 if(Physics.Raycast(this.transform.position + Vector3.right*(this.rigidbody.velocity.x < 0 ? 32.5f : -32.5f), Vector3.right*(this.rigidbody.velocity.x < 0 ? -1 : 1), out this.collisionInfo, 65f, 1 << 8))
                 {
-                    GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>() as GroundRect;
+                    GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
                     if(buildMask)
                     {
                         if(Mathf.Abs(this.rigidbody.velocity.x) > 1f)
@@ -1438,7 +1438,7 @@ public class Swing : MonoBehaviour, IPausable
             // eater has started eating, nothing does.
             if((!HudManager.MenuActive && this.stuckTo) && (!this.stuckTo.FleshEating || ((ChamInput.CurrentAction == ChamInput.Action.ATTACH_TO_TENTACLE_OBJECT) && ChamInput.AnchorHit)) && !this.stuckTo.eatingChameleon)
             {
-                if((((bool) ChamInput.AnchorHit && ChamInput.AnchorHit.JustTouched) || (ChamInput.CurrentAction != ChamInput.Action.CANT_SHOOT)))
+                if(((ChamInput.AnchorHit && ChamInput.AnchorHit.JustTouched) || (ChamInput.CurrentAction != ChamInput.Action.CANT_SHOOT)))
                 {
                     this.chamSprite.transform.rotation = Quaternion.identity;
                     this.chamSprite.PlayAnim("Fall");
@@ -1504,7 +1504,7 @@ public class Swing : MonoBehaviour, IPausable
                                 RaycastHit[] hits = this.RaycastOrdered(this.tongueTransform.position, (originalMousePos - this.tongueTransform.position).normalized, Vector3.Distance(this.tongueTransform.position, originalMousePos));
                                 for (int i = 0; i < hits.Length; i++)
                                 {
-                                    AnchorPoint flowerPoint = hits[i].collider.GetComponent<AnchorPoint>() as AnchorPoint;
+                                    AnchorPoint flowerPoint = hits[i].collider.GetComponent<AnchorPoint>();
                                     
                                     if (flowerPoint && this.chamScript.currentColor == flowerPoint.color)
                                     {
@@ -1755,11 +1755,11 @@ public class Swing : MonoBehaviour, IPausable
                     RaycastHit[] hits = this.RaycastOrdered(this.tongueTransform.position, (offsetVec - this.tongueTransform.position).normalized, this.checkDist);
                     for (int i = 0; i < hits.Length; i++)
                     {
-                        AnchorPoint flowerPoint = hits[i].collider.GetComponent<AnchorPoint>() as AnchorPoint;
+                        AnchorPoint flowerPoint = hits[i].collider.GetComponent<AnchorPoint>();
                         
                         if (flowerPoint && this.chamScript.currentColor == flowerPoint.color)
                         {
-                            if (flowerPoint == ChamInput.AnchorHit || flowerPoint == (AnchorPoint) this.anchorToAttachTo)
+                            if (flowerPoint == ChamInput.AnchorHit || flowerPoint == this.anchorToAttachTo)
                             {
                                 AttachToAnchor(flowerPoint);
                                 this.ClearMoss();
@@ -1881,7 +1881,7 @@ public class Swing : MonoBehaviour, IPausable
     public void AutoAttach(AnchorPoint toAttach, float distance)
     {
         this.fleshEatingDistance = distance;
-        if ((bool) this.sittingOn)
+        if (this.sittingOn)
         {
             this.sittingOn.Departed();
         }
@@ -2052,7 +2052,7 @@ public class Swing : MonoBehaviour, IPausable
     {
         if (Physics.Raycast(this.transform.position, -Vector3.up, out this.collisionInfo, Swing.MIN_ROLL_SPEED, 1 << 8))
         {
-            GroundRect groundRect = this.collisionInfo.collider.GetComponent<GroundRect>() as GroundRect;
+            GroundRect groundRect = this.collisionInfo.collider.GetComponent<GroundRect>();
             this.sittingOn = groundRect;
             if (groundRect && groundRect.color != this.chamScript.currentColor)
             {
@@ -2066,7 +2066,7 @@ public class Swing : MonoBehaviour, IPausable
     private void CatchBug(Transform bugTransform)
     {
         this.anchor = bugTransform.position;
-        this.caughtBug = bugTransform.GetComponent<Eatable>() as Eatable;
+        this.caughtBug = bugTransform.GetComponent<Eatable>();
         this.tongue.Stick();
         AudioManager.Play(AudioManager.SFX.OPGELIKT, 0.5f);
         this.iState = State.CATCH_BUG;
