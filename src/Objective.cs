@@ -182,8 +182,7 @@ public static class Objective
     static int UnclaimedFlowers()
     {
         int count = 0;
-        Object[] objs = Object.FindObjectsOfType(typeof(AnchorPoint));
-        foreach (AnchorPoint ap in objs)
+        foreach (AnchorPoint ap in Object.FindObjectsOfType(typeof(AnchorPoint)))
         {
             if (ap.type != AnchorPoint.AnchorType.LOTUS)
                 count++;

@@ -482,8 +482,6 @@ public class Swing : MonoBehaviour, IPausable
         this.stuckTo.ActivateCannon();
         this.launchVelocity = this.rigidbody.velocity;
         this.rigidbody.velocity = Vector3.zero;
-        Vector3 anchorPosition = anchor.transform.position;
-        anchorPosition.z = this.transform.position.z;
         this.launchAnchor = anchor;
     }
     
@@ -2455,8 +2453,6 @@ public class Swing : MonoBehaviour, IPausable
     {
         if(this.iState == State.AWAIT_LAUNCH)
         {
-            Vector3 target = ChamInput.MousePosition;
-            target.z = ((Vector3) this.anchor).z;
             // Dots sample the predicted ballistic arc at t = 0.1..0.9 s, using the launch speed
             // kept in AwaitLaunch and gravity 735.75.
             Vector3 direction = (this.launchVelocity.magnitude*(ChamInput.MousePosition - (Vector3) this.anchor).normalized);

@@ -202,9 +202,8 @@ public class SpecialPiecesTests
         Color colour = ring.color;
         Assert.Equal(1f, colour.a);
 
-        string heard = "";
         Assert.True(StepUntil(() => lizard.GetState == Swing.State.DEAD, 5f));
-        heard += player.Run("wait 0.1");
+        string heard = player.Run("wait 0.1");
         Assert.Contains("sound wormvreet", heard);
         Assert.True(ring.width < width * 0.5f);
         Assert.True(ring.color.g < colour.g - 0.4f && ring.color.r == 1f);
@@ -245,8 +244,7 @@ public class SpecialPiecesTests
         Assert.True(StepUntil(() => cham.currentColor == GroundRect.GroundColor.Blue, 3f));
         Assert.Equal(0.35f, Ring(eater).color.a, 3);
 
-        Vector3 target = new Vector3(eater.transform.position.x, 0, 0);
-        player.Run(At("tap", target));
+        player.Run(At("tap", new Vector3(eater.transform.position.x, 0, 0)));
         Engine.Run(3f);
         Assert.Equal(Swing.State.STATIONARY, lizard.GetState);
         Assert.True(Vector3.Distance(lizard.transform.position, eater.transform.position) < eater.distance);

@@ -148,8 +148,7 @@ namespace UnityEngine
         public Texture GetTexture(string n) => m_textures.TryGetValue(n, out var t) ? t : null;
         internal override Object CloneAsset()
         {
-            var m = new Material(this);
-            return m;
+            return new Material(this);
         }
     }
 
