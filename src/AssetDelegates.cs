@@ -7,10 +7,10 @@ using System;
 /// </summary>
 public delegate UnityEngine.Object AssetLoaderDelegate(string path, Type type);
 
-public delegate string GUIDFromPathDelegate(string guid);
+public delegate string GUIDFromPathDelegate(string path);
 
 public delegate string GetAssetPathDelegate(UnityEngine.Object asset);
 
 public delegate UnityEngine.Object LoadAssetDelegate(string path, Type type);
 
-public delegate string PathFromGUIDDelegate(string path);
+public delegate string PathFromGUIDDelegate(string guid);

@@ -135,8 +135,8 @@ public class CameraFollow : MonoBehaviour {
 		}
 		
 		Renderer	sky = null;
-		Renderer[] rit = GetComponentsInChildren<Renderer>();
-		foreach (Renderer r in rit) {
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		foreach (Renderer r in renderers) {
 			if (r.gameObject.name == "Sky"){	
 				sky = r;					
 			}

@@ -179,8 +179,8 @@ public class RenderableLine : MonoBehaviour
 	{
 		#region Poly Calculations
 		//subdivinding the polygon (1 subdiv = 2 triangles) based on distance
-		Vector3 topMidPoint = (botLeft.position + botRight.position)*0.5f;
-		Vector3 botMidPoint = (topLeft.position + topRight.position)*0.5f;
+		Vector3 botMidPoint = (botLeft.position + botRight.position)*0.5f;
+		Vector3 topMidPoint = (topLeft.position + topRight.position)*0.5f;
 		
 		// One segment per 10 units of distance, at least one.
 		int polyAmount = (int)(Vector3.Distance(topMidPoint,botMidPoint)*0.1f);

@@ -906,8 +906,8 @@ public class Swing : MonoBehaviour, IPausable
                 {
                     if(Physics.Raycast(this.transform.position, Vector3.right*(this.rigidbody.velocity.x < 0 ? -1 : 1), out collisionInfo, 32.5f, 1 << 8))
                     {
-                        GroundRect buildMask = collisionInfo.collider.GetComponent<GroundRect>();
-                        if(buildMask)
+                        GroundRect groundRect = collisionInfo.collider.GetComponent<GroundRect>();
+                        if(groundRect)
                         {
                             AudioManager.Play(this.audio, AudioManager.SFX.GROND_PLOF);
                             updatePosition.x = collisionInfo.point.x + (this.rigidbody.velocity.x > 0 ? -1 : 1)*32.5f;
@@ -1234,8 +1234,8 @@ public class Swing : MonoBehaviour, IPausable
             // eaters instead stop sideways and hold the lizard off the wall.
             if(Physics.Raycast(this.transform.position, Vector3.right*(this.rigidbody.velocity.x < 0 ? -1 : 1), out this.collisionInfo, 32.5f, 1 << 8))
             {
-                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
-                if(buildMask)
+                GroundRect groundRect = this.collisionInfo.collider.GetComponent<GroundRect>();
+                if(groundRect)
                 {
                     if(Mathf.Abs(this.rigidbody.velocity.x) > 1f && this.stuckTo.moveSideWays < 0)
                     {
@@ -1249,7 +1249,7 @@ public class Swing : MonoBehaviour, IPausable
                     {
                         this.ropeScript.Disable();
                         this.ReleaseTongue();
-                        this.sittingOn = buildMask;
+                        this.sittingOn = groundRect;
                         this.Stationary(this.collisionInfo.normal);
                     }
                     else if(this.stuckTo.type == AnchorPoint.AnchorType.PLUIS || this.stuckTo.type == AnchorPoint.AnchorType.HELICOPTER)
@@ -1274,12 +1274,12 @@ public class Swing : MonoBehaviour, IPausable
             }
             else if(Physics.Raycast(this.transform.position, Vector3.up*(this.rigidbody.velocity.y < 0 ? -1 : 1), out this.collisionInfo, 32.5f, 1 << 8))
             {
-                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
-                if(buildMask && this.InMoss(this.collisionInfo.normal))
+                GroundRect groundRect = this.collisionInfo.collider.GetComponent<GroundRect>();
+                if(groundRect && this.InMoss(this.collisionInfo.normal))
                 {
                     this.ropeScript.Disable();
                     this.ReleaseTongue();
-                    this.sittingOn = buildMask;
+                    this.sittingOn = groundRect;
                     this.Stationary(this.collisionInfo.normal);
                 }
             }
@@ -1344,12 +1344,12 @@ public class Swing : MonoBehaviour, IPausable
                 // below. Landing only counts while descending with no tongue out.
                 if(Physics.Raycast(this.transform.position + Vector3.up*32.5f, -Vector3.up, out this.collisionInfo, 65f, 1 << 8))
                 {
-                    GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
-                    if(buildMask)
+                    GroundRect groundRect = this.collisionInfo.collider.GetComponent<GroundRect>();
+                    if(groundRect)
                     {
                         this.fallTimer = 0f;
                         this.yelled = false;
-                        this.sittingOn = buildMask;
+                        this.sittingOn = groundRect;
                         AudioManager.Play(this.audio, AudioManager.SFX.GROND_PLOF, Mathf.Clamp01(-this.rigidbody.velocity.y/1000f));
                         this.Stationary(Vector3.up);
                         break;
@@ -1358,12 +1358,12 @@ public class Swing : MonoBehaviour, IPausable
             }
             else if(this.rigidbody.velocity.y > 0f && !this.launched && this.InMoss(-Vector3.up) && Physics.Raycast(this.transform.position - Vector3.up*32.5f, Vector3.up, out this.collisionInfo, 65f, 1 << 8))
             {
-                GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
-                if(buildMask)
+                GroundRect groundRect = this.collisionInfo.collider.GetComponent<GroundRect>();
+                if(groundRect)
                 {
                     this.fallTimer = 0f;
                     this.yelled = false;
-                    this.sittingOn = buildMask;
+                    this.sittingOn = groundRect;
                     AudioManager.Play(this.audio, AudioManager.SFX.GROND_PLOF, Mathf.Clamp01(this.rigidbody.velocity.y/1000f));
                     this.Stationary(-Vector3.up);
                     break;
@@ -1375,8 +1375,8 @@ public class Swing : MonoBehaviour, IPausable
                 // Moss on the far side allows a wall stick, otherwise horizontal speed is killed.
                 if(Physics.Raycast(this.transform.position + Vector3.right*(this.rigidbody.velocity.x < 0 ? 32.5f : -32.5f), Vector3.right*(this.rigidbody.velocity.x < 0 ? -1 : 1), out this.collisionInfo, 65f, 1 << 8))
                 {
-                    GroundRect buildMask = this.collisionInfo.collider.GetComponent<GroundRect>();
-                    if(buildMask)
+                    GroundRect groundRect = this.collisionInfo.collider.GetComponent<GroundRect>();
+                    if(groundRect)
                     {
                         if(Mathf.Abs(this.rigidbody.velocity.x) > 1f)
                         {
@@ -1386,13 +1386,13 @@ public class Swing : MonoBehaviour, IPausable
                         Vector3 velocity = this.rigidbody.velocity;
                         if(this.InMoss(Vector3.left) && velocity.x > 0)
                         {
-                            this.sittingOn = buildMask;
+                            this.sittingOn = groundRect;
                             this.Stationary(Vector3.left);
                             break;
                         }
                         else if(this.InMoss(Vector3.right) && velocity.x < 0)
                         {
-                            this.sittingOn = buildMask;
+                            this.sittingOn = groundRect;
                             this.Stationary(Vector3.right);
                             break;
                         }

@@ -89,15 +89,15 @@ public class TronTrail : MonoBehaviour
 			Vector3 side = along.magnitude > 0f ? new Vector3(-along.y, along.x, 0f) / along.magnitude : Vector3.up;
 			
 			// 0 at the oldest point, 1 at the body.
-			float age = (float)i / (count - 1);
-			Vector3 half = side * (width * 0.5f * age);
+			float freshness = (float)i / (count - 1);
+			Vector3 half = side * (width * 0.5f * freshness);
 			
 			vertices[i * 2] = mTransform.InverseTransformPoint(points[i] + half);
 			vertices[i * 2 + 1] = mTransform.InverseTransformPoint(points[i] - half);
-			uv[i * 2] = new Vector2(age, 0f);
-			uv[i * 2 + 1] = new Vector2(age, 1f);
+			uv[i * 2] = new Vector2(freshness, 0f);
+			uv[i * 2 + 1] = new Vector2(freshness, 1f);
 			Color c = color;
-			c.a = color.a * age;
+			c.a = color.a * freshness;
 			colors[i * 2] = colors[i * 2 + 1] = c;
 		}
 		
