@@ -30,7 +30,7 @@ public class SpecialPiecesTests
     }
 
     [Fact]
-    public void Job10_FlingCannonHidesTheLizardShowsTheAimAndLaunchesIt()
+    public void FlingCannonHidesTheLizardShowsTheAimAndLaunchesIt()
     {
         Player player = Start(0, 10);
         Swing lizard = Object.FindObjectOfType<Swing>();
@@ -72,7 +72,7 @@ public class SpecialPiecesTests
     }
 
     [Fact]
-    public void Job11_WindFunnelLiftsTheLizardToHoverOnTopWhereTheTongueShoots()
+    public void WindFunnelLiftsTheLizardToHoverOnTopWhereTheTongueShoots()
     {
         Player player = Start(0, 7);
         Swing lizard = Object.FindObjectOfType<Swing>();
@@ -94,7 +94,7 @@ public class SpecialPiecesTests
     }
 
     [Fact]
-    public void Job20_TutorialLevelArrowBobsTextsFadeAndTheTriggerTextAppears()
+    public void TutorialLevelArrowBobsTextsFadeAndTheTriggerTextAppears()
     {
         Player player = Start(0, 0);
         Swing lizard = Object.FindObjectOfType<Swing>();

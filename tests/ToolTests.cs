@@ -5,7 +5,7 @@ using Xunit;
 using static Play;
 using Object = UnityEngine.Object;
 
-/// <summary>The first commit's tools: ZipToMouse, Performance, RandomText, Plot and GiftizButton.</summary>
+/// <summary>The tools and editor aids: ZipToMouse, Performance, RandomText, Plot and GiftizButton.</summary>
 public class ToolTests
 {
     /// <summary>What ZipToMouse needs on its lizard: a rigidbody, the lizard's sprite with Lick and Hang, a tongue child.</summary>
